@@ -148,7 +148,7 @@ namespace TView
         /// Same sequence as ExecuteDownload, but it calls Update with a port and name. It does not
         /// raise completion with the error when it fails.
         /// </summary>
-        DeviceDownloadInfo ExecuteUpdate(DeviceComVersion2SensorInfo data, char port, string name)
+        DeviceDownloadInfo ExecuteUpdate(DeviceComVersion2nSensorInfo data, char port, string name)
         {
             DeviceDownloadInfo ret = null;
 
@@ -256,7 +256,7 @@ namespace TView
         {
             lock (this)
             {
-                return (DeviceInfo)ExecuteUpdate(new DeviceComVersion2SensorInfo(this), port, name);
+                return (DeviceInfo)ExecuteUpdate(new DeviceComVersion2nSensorInfo(this), port, name);
             };
         }
 
@@ -275,7 +275,7 @@ namespace TView
         {
             lock (this)
             {
-                return (DeviceSensorInfoList)ExecuteDownload(new DeviceComVersion2SensorInfo(this));
+                return (DeviceSensorInfoList)ExecuteDownload(new DeviceComVersion2nSensorInfo(this));
             };
         }
 

@@ -6,7 +6,7 @@ namespace TView
 {
     public class DeviceComVersion2nSensorInfo : DeviceComVersion2nInfo
     {
-        public DeviceComVersion2nSensorInfo(DeviceComVersion2n device) : base(device) { }
+        public DeviceComVersion2nSensorInfo(DeviceComVersion2 device) : base(device) { }
 
         public override DeviceDownloadInfo Download(TViewStream stream, Cache<Type, DeviceDownloadInfo> cache)
         {
@@ -21,7 +21,7 @@ namespace TView
 
             // The device info download comes first, because NumPorts and FirmwareVersion from it
             // decide the reply layout and the array size.
-            DeviceComVersion2nDeviceInfo di = new DeviceComVersion2nDeviceInfo(Device, -1);
+            DeviceComVersion2DeviceInfo di = new DeviceComVersion2DeviceInfo(Device, -1);
             dev_info = (DeviceInfo)di.Download(stream, cache);
             
 
@@ -1938,7 +1938,7 @@ namespace TView
         {
             DeviceInfo dev_info = null;
 
-            DeviceComVersion2nDeviceInfo di = new DeviceComVersion2nDeviceInfo(Device, -1);
+            DeviceComVersion2DeviceInfo di = new DeviceComVersion2DeviceInfo(Device, -1);
             dev_info = (DeviceInfo)di.Download(stream, cache);
 
             Stream = stream;

@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+
+namespace TView
+{
+    /// <summary>
+    /// The program's log (a file in LogFile's folder) and its status line.
+    /// </summary>
+    public static class Debug
+    {
+        private static readonly object _sync = new object();
+
+        public static void log(string text)
+        {
+            string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + text + Environment.NewLine;
+            lock (_sync)
+            {
+                try
+                {
+                    File.AppendAllText(LogFile.GetFilename("TView"), line);
+                }
+                catch { };
+            }
+        }
+
+        public static void status(string text)
+        {
+            log(text);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Configuration;
+
+namespace TView.Properties
+{
+    /// <summary>
+    /// The user's settings, kept in the user's config file.
+    /// </summary>
+    public sealed class Settings : ApplicationSettingsBase
+    {
+        private static readonly Settings defaultInstance = (Settings)Synchronized(new Settings());
+
+        public static Settings Default => defaultInstance;
+
+        /// <summary>
+        /// How long, in milliseconds, downloaded device and sensor information is reused.
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("60000")]
+        public int InfoCacheTimeout { get => (int)this["InfoCacheTimeout"]; set => this["InfoCacheTimeout"] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("3")]
+        public int EmailAlertRetries { get => (int)this["EmailAlertRetries"]; set => this["EmailAlertRetries"] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("100")]
+        public int EmailAlertQueueLength { get => (int)this["EmailAlertQueueLength"]; set => this["EmailAlertQueueLength"] = value; }
+    }
+}
