@@ -525,8 +525,9 @@ namespace TView
                             // don't save until we alert user of this...
                             MessageQueue.AddMessage(new Message(null, msg, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error));
 
-                            // The loader leaves instance null when it fails, so reaching this call
-                            // depends on GetConfiguration having set it.
+                            // The loader leaves instance null when it fails: an empty database is
+                            // saved over the file.
+                            instance = new DeviceDatabase();
                             instance.SaveConfiguration();
                         };
                     };
@@ -922,8 +923,16 @@ namespace TView
 
         static string GetRoamingConfigFilename()
         {
-            System.Configuration.Configuration basic_config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
-            return basic_config.FilePath;
+            try
+            {
+                System.Configuration.Configuration basic_config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
+                return basic_config.FilePath;
+            }
+            catch (ConfigurationErrorsException e)
+            {
+                // a file that does not parse still has a name, so that it can be backed up and replaced
+                return e.Filename;
+            };
         }
 
         static string GetPreviousRoamingConfigFilename(string fn, out Version thisVersion, out Version prevVersion)
@@ -990,8 +999,9 @@ namespace TView
                     device_database_config = (DeviceDatabaseConfigurationSection)config.GetSection(dbname);
 
                     // Saved before the section is checked, so the file exists on disk when it is
-                    // created or copied over.
-                    config.Save(ConfigurationSaveMode.Modified);
+                    // created or copied over. Full, because Mono's Modified drops the content of a
+                    // section that was only read.
+                    config.Save(ConfigurationSaveMode.Full);
                     ConfigurationManager.RefreshSection(dbname);
 
                     if (device_database_config == null)
@@ -1096,9 +1106,11 @@ namespace TView
                 ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
                 fileMap.ExeConfigFilename = GetRoamingConfigFilename();
 
-                System.Configuration.Configuration config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
+                System.Configuration.Configuration config;
 
+                // Mono already refuses a file that does not parse when opening it
                 try {
+                    config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
                     device_database_config = (DeviceDatabaseConfigurationSection)config.GetSection(dbname);
                 } catch {
                     File.Delete(fileMap.ExeConfigFilename);

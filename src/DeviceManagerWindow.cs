@@ -225,6 +225,7 @@ namespace TView
             _device_data.Port2SensorName = sensorNameTextBox[1].Text;
             _device_data.Port3SensorName = sensorNameTextBox[2].Text;
             _device_data.Port4SensorName = sensorNameTextBox[3].Text;
+            _is_cancel = false;
             Close();
         }
 

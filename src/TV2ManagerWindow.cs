@@ -137,7 +137,7 @@ namespace TView
 
         private void deleteButton_Click(object sender, EventArgs e)
         {
-            int index = deviceGrid.SelectedRows[0].Index;
+            int index = deviceGrid.SelectedCells[0].RowIndex;
 
             DialogResult result = MessageBox.Show("Are you sure you want to delete " + deviceDataList[index].Name + "?" + Environment.NewLine + "All auto download settings for this device will be lost!",
                                                    "Confirm device deletion", MessageBoxButtons.OKCancel);

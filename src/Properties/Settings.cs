@@ -1,3 +1,4 @@
+using System.Collections.Specialized;
 using System.Configuration;
 
 namespace TView.Properties
@@ -22,5 +23,11 @@ namespace TView.Properties
 
         [UserScopedSetting, DefaultSettingValue("100")]
         public int EmailAlertQueueLength { get => (int)this["EmailAlertQueueLength"]; set => this["EmailAlertQueueLength"] = value; }
+
+        /// <summary>
+        /// The addresses to look for devices at, as "&lt;connection&gt; &lt;address&gt;".
+        /// </summary>
+        [UserScopedSetting]
+        public StringCollection PortRangesToScan { get => (StringCollection)this["PortRangesToScan"]; set => this["PortRangesToScan"] = value; }
     }
 }

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+
+namespace TView
+{
+    /// <summary>
+    /// The communication log of one device. It runs on its own thread (see DeviceData), so every
+    /// call from another thread is passed to the form's thread. Closing it by hand only hides it.
+    /// </summary>
+    public class DeviceComDebugForm : Form
+    {
+        private readonly TextBox _log;
+        private volatile bool _visible;
+        private bool _closing;
+
+        public DeviceComDebugForm()
+        {
+            Text = "Communication Diagnostics";
+            Width = 600;
+            Height = 400;
+            _log = new TextBox();
+            _log.Multiline = true;
+            _log.ReadOnly = true;
+            _log.ScrollBars = ScrollBars.Both;
+            _log.Dock = DockStyle.Fill;
+            Controls.Add(_log);
+        }
+
+        public bool FormVisible
+        {
+            get { return _visible; }
+            set
+            {
+                _visible = value;
+                if (value) Show(); else Hide();
+            }
+        }
+
+        public void AppendAllText(string filename)
+        {
+            string text = "";
+            if (InvokeRequired) Invoke(new Action(() => text = _log.Text));
+            else text = _log.Text;
+            File.AppendAllText(filename, text);
+        }
+
+        public void CloseForm()
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(CloseForm));
+                return;
+            }
+            _closing = true;
+            Close();
+        }
+
+        /// <summary>
+        /// Application.Run shows the form: it stays hidden, with its handle made, until asked for.
+        /// </summary>
+        protected override void SetVisibleCore(bool value)
+        {
+            if (!IsHandleCreated) CreateHandle();
+            base.SetVisibleCore(value && _visible);
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (!_closing && e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                FormVisible = false;
+            }
+            base.OnFormClosing(e);
+        }
+    }
+}
