@@ -22,5 +22,17 @@ namespace TView.Properties
 
         [UserScopedSetting, DefaultSettingValue("100")]
         public int EmailAlertQueueLength { get => (int)this["EmailAlertQueueLength"]; set => this["EmailAlertQueueLength"] = value; }
+
+        /// <summary>
+        /// The unit temperatures are shown in.
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("CELSIUS")]
+        public TView.Temperature.Units TemperatureUnits { get => (TView.Temperature.Units)this["TemperatureUnits"]; set => this["TemperatureUnits"] = value; }
+
+        /// <summary>
+        /// The unit pressures are shown in.
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("WATERCOLUMNS")]
+        public TView.Pressure.Units PressureUnits { get => (TView.Pressure.Units)this["PressureUnits"]; set => this["PressureUnits"] = value; }
     }
 }
