@@ -29,5 +29,17 @@ namespace TView.Properties
         /// </summary>
         [UserScopedSetting]
         public StringCollection PortRangesToScan { get => (StringCollection)this["PortRangesToScan"]; set => this["PortRangesToScan"] = value; }
+
+        /// <summary>
+        /// The unit temperatures are shown in.
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("CELSIUS")]
+        public TView.Temperature.Units TemperatureUnits { get => (TView.Temperature.Units)this["TemperatureUnits"]; set => this["TemperatureUnits"] = value; }
+
+        /// <summary>
+        /// The unit pressures are shown in.
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("WATERCOLUMNS")]
+        public TView.Pressure.Units PressureUnits { get => (TView.Pressure.Units)this["PressureUnits"]; set => this["PressureUnits"] = value; }
     }
 }
