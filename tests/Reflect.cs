@@ -1,5 +1,8 @@
 using System.Reflection;
 
+// The tests share the user settings file and the device database, which take one writer at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TView.Tests
 {
     /// <summary>
