@@ -153,9 +153,11 @@ namespace DeviceStandIn
                         Temperature(20, 7, 1.0, new double[0]),
                         new Channel
                         {
-                            Type = "P", Bits = 16, Signed = false, MinCode = 0, MaxCode = 65535,
-                            MinValue = 300, MaxValue = 1100, Units = "hPa", Low = 1000, High = 1030,
-                            Mean = 1013, Swing = 22, Phase = 4.2, Calibration = new double[0]
+                            // differential pressure in inches of water column, as the current
+                            // readings window shows it
+                            Type = "P", Bits = 16, Signed = true, MinCode = -32000, MaxCode = 32000,
+                            MinValue = -2.0, MaxValue = 2.0, Units = "\"W", Low = 0.0, High = 0.07,
+                            Mean = 0.03, Swing = 0.05, Phase = 4.2, Calibration = new double[0]
                         }
                     }
                 };
@@ -615,12 +617,12 @@ namespace DeviceStandIn
 
         private static string Num(double value)
         {
-            return value.ToString("0.0#", Inv);
+            return value.ToString("0.0###", Inv);
         }
 
         private static string Limit(double? value)
         {
-            return value.HasValue ? value.Value.ToString("0.0", Inv) : "none";
+            return value.HasValue ? value.Value.ToString("0.0###", Inv) : "none";
         }
 
         private static void Line(StringBuilder sb, string text)
