@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Windows.Forms;
 
 namespace TView
@@ -11,6 +12,7 @@ namespace TView
     public class DeviceComDebugForm : Form
     {
         private readonly TextBox _log;
+        private readonly StringBuilder _pending = new StringBuilder();
         private volatile bool _visible;
         private bool _closing;
 
@@ -35,6 +37,44 @@ namespace TView
                 _visible = value;
                 if (value) Show(); else Hide();
             }
+        }
+
+        /// <summary>
+        /// Adds text to the log from any thread. Text that comes before the form's handle exists
+        /// waits until the handle is made.
+        /// </summary>
+        public void AddText(string text)
+        {
+            lock (_pending)
+            {
+                _pending.Append(text);
+            }
+            if (!IsHandleCreated) return;
+            try
+            {
+                BeginInvoke(new Action(ShowPending));
+            }
+            catch (InvalidOperationException)
+            {
+                // the form is closing: the text is dropped with it
+            }
+        }
+
+        private void ShowPending()
+        {
+            string text;
+            lock (_pending)
+            {
+                text = _pending.ToString();
+                _pending.Clear();
+            }
+            if (text.Length > 0) _log.AppendText(text);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            ShowPending();
         }
 
         public void AppendAllText(string filename)

@@ -578,7 +578,7 @@ namespace TView
         /// number with a compatible type. IDs are assigned under the mutex. DeviceAdded is raised
         /// after the mutex is released.
         /// </summary>
-        int Add(DeviceData device)
+        internal int Add(DeviceData device)
         {
             _mutex.WaitOne();
             try

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using TView.Properties;
 
@@ -26,6 +28,26 @@ namespace TView
 
         private DevicePortRangesToScanDatabase()
         {
+        }
+
+        /// <summary>
+        /// The stored addresses, in the order they were added.
+        /// </summary>
+        public List<DevicePort> GetPorts()
+        {
+            lock (syncRoot)
+            {
+                List<DevicePort> ports = new List<DevicePort>();
+                StringCollection entries = Settings.Default.PortRangesToScan;
+                if (entries == null) return ports;
+                foreach (string entry in entries)
+                {
+                    int space = entry.IndexOf(' ');
+                    DevicePort.ConnectionType connection = (DevicePort.ConnectionType)Enum.Parse(typeof(DevicePort.ConnectionType), entry.Substring(0, space));
+                    ports.Add(DevicePortFactory.GetDevicePort(connection, entry.Substring(space + 1)));
+                }
+                return ports;
+            }
         }
 
         public void Add(DeviceIPPortRange range)

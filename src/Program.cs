@@ -6,7 +6,7 @@ namespace TView
     static class Program
     {
         /// <summary>
-        /// The start: the device database, then the device management window.
+        /// The start: the device database, the device links, then the device management window.
         /// </summary>
         [STAThread]
         static void Main(string[] args)
@@ -15,6 +15,7 @@ namespace TView
             Application.SetCompatibleTextRenderingDefault(false);
             MessageQueue.SetReceiver(message => message.Show());
             DeviceDatabase.Instantiate();
+            DeviceLinkDatabase.Instance.Start();
             Application.Run(new TV2ManagerWindow());
             TViewExit.Shutdown();
         }

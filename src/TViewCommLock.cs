@@ -46,6 +46,9 @@ namespace TView
         /// </summary>
         public bool Lock()
         {
+            // The test and the set are one step, so two threads never both take the switch.
+            lock (blockLock)
+            {
             if ( _communicationLock == true )
             {
                 return false;
@@ -54,6 +57,7 @@ namespace TView
             {
                 _communicationLock = true;
                 return true;
+            }
             }
         }
 

@@ -9,7 +9,10 @@ using ZedGraph;
 
 namespace TView.Tests
 {
-    // One class, so the tests that switch the display units never run beside the others.
+    // One class, so the tests that switch the display units never run beside the others. The
+    // units are saved in the user settings file, which DeviceLinkTests and DeviceScreensTests
+    // save too: two saves at once break the file.
+    [Collection("DeviceDatabase")]
     public class ChartTests : IDisposable
     {
         private static readonly DateTime T0 = new DateTime(2024, 5, 1, 12, 0, 0);

@@ -2,6 +2,8 @@ using Xunit;
 
 namespace TView.Tests
 {
+    // The comm lock is taken by the device links of the collection's DeviceLinkTests too.
+    [Collection("DeviceDatabase")]
     public class ConfigurationRulesTests
     {
         [Fact]

@@ -24,6 +24,11 @@ namespace TView.Tests
             return (T)target.GetType().GetField(name, Any).GetValue(target);
         }
 
+        public static T GetStatic<T>(System.Type type, string name)
+        {
+            return (T)type.GetField(name, Any).GetValue(null);
+        }
+
         public static void SetStatic(System.Type type, string name, object value)
         {
             type.GetField(name, Any).SetValue(null, value);

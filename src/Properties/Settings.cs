@@ -25,6 +25,13 @@ namespace TView.Properties
         public int EmailAlertQueueLength { get => (int)this["EmailAlertQueueLength"]; set => this["EmailAlertQueueLength"] = value; }
 
         /// <summary>
+        /// How long, in milliseconds, the device links wait between two looks for devices at the
+        /// addresses to scan.
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("10000")]
+        public int DeviceScanInterval { get => (int)this["DeviceScanInterval"]; set => this["DeviceScanInterval"] = value; }
+
+        /// <summary>
         /// The addresses to look for devices at, as "&lt;connection&gt; &lt;address&gt;".
         /// </summary>
         [UserScopedSetting]
