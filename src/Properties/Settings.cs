@@ -41,5 +41,18 @@ namespace TView.Properties
         /// </summary>
         [UserScopedSetting, DefaultSettingValue("WATERCOLUMNS")]
         public TView.Pressure.Units PressureUnits { get => (TView.Pressure.Units)this["PressureUnits"]; set => this["PressureUnits"] = value; }
+
+        /// <summary>
+        /// The user name that signs chart files ("" while none is given).
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string UserName { get => (string)this["UserName"]; set => this["UserName"] = value; }
+
+        /// <summary>
+        /// The password that encrypts and signs chart files, protected for the current user
+        /// (ProtectedData), in base64 ("" while none is given).
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string UserPassword { get => (string)this["UserPassword"]; set => this["UserPassword"] = value; }
     }
 }
