@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Collections.Generic;
 using ZedGraph;
+using Label = System.Windows.Forms.Label;
 
 namespace TView {
     public class CurrentReadingWindow : Form {

@@ -33,6 +33,15 @@ namespace TView
             get { lock (_sync) { return _points.Count; } }
         }
 
+        /// <summary>
+        /// A device's measurement in the chart's units: the device reads pressures in inches of
+        /// water.
+        /// </summary>
+        public static double FromDevice(DeviceChannelType type, double value)
+        {
+            return type == DeviceChannelType.DEVICE_CHANNEL_TYPE_PRESSURE ? Pressure.WaterColumnsToHectoPascals(value) : value;
+        }
+
         public void AddPoint(DateTime time, double value)
         {
             lock (_sync)

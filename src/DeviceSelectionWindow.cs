@@ -49,11 +49,9 @@ namespace TView
         private bool Offered(DeviceData data)
         {
             // Unnamed devices wait for their name (PlotWindow's naming dialog) and are not offered.
-            if (data.Name == null) return false;
-            if (!_connected_only) return true;
-            // TODO: with the device links of part D (DeviceLinkDatabase, not in this build yet),
-            // a device without a link is left out: DeviceLinkDatabase.Instance.Get(data.ID) != null.
-            return true;
+            if (string.IsNullOrEmpty(data.Name)) return false;
+            // a device without a link is left out when only connected ones are asked for
+            return !_connected_only || DeviceLinkDatabase.Instance.Get(data.ID) != null;
         }
 
         private void deviceListBox_SelectedIndexChanged(object sender, EventArgs e)

@@ -160,10 +160,7 @@ namespace TView
                     for (int i = 0; i < data.Times.Count; i++)
                     {
                         if ((data.Times[i] < start) || (data.Times[i] > last)) continue;
-                        double value = data.Values[i][channel];
-                        if ((channel_info.ChannelType == DeviceChannelType.DEVICE_CHANNEL_TYPE_TEMPERATURE) && (channel_info.Units == "F"))
-                            value = Temperature.FahrenheitToCelsius(value);
-                        curve.AddPoint(data.Times[i], value);
+                        curve.AddPoint(data.Times[i], Curve.FromDevice(channel_info.ChannelType, data.Values[i][channel]));
                     }
                     port_curves.Add(curve);
                     if ((Chart != null) && (curve.NumPoints > 0)) Chart.AddCurve(curve);

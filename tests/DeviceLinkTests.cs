@@ -198,8 +198,8 @@ namespace TView.Tests
                 Assert.Equal(10, curve.NumPoints);
                 Assert.All(curve.GetPoints(), p => Assert.InRange(p.Time, start, last));
             }
-            // the pressure channel in hectopascals
-            Assert.All(chart.GetCurves()[3].GetPoints(), p => Assert.InRange(p.Value, 990, 1036));
+            // the pressure channel, read in inches of water (-0.02 to 0.08), in hectopascals
+            Assert.All(chart.GetCurves()[3].GetPoints(), p => Assert.InRange(p.Value, -0.051, 0.2));
         }
 
         [Fact]

@@ -61,5 +61,29 @@ namespace TView.Properties
         /// </summary>
         [UserScopedSetting, DefaultSettingValue("")]
         public string UserPassword { get => (string)this["UserPassword"]; set => this["UserPassword"] = value; }
+
+        /// <summary>
+        /// Milliseconds between two readings of a device's current values and new samples.
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("10000")]
+        public int CurrentReadingInterval { get => (int)this["CurrentReadingInterval"]; set => this["CurrentReadingInterval"] = value; }
+    
+        [UserScopedSetting, DefaultSettingValue("400")]
+        public int CurrentReadingPanelWidth { get => (int)this["CurrentReadingPanelWidth"]; set => this["CurrentReadingPanelWidth"] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("200")]
+        public int CurrentReadingChartHeight { get => (int)this["CurrentReadingChartHeight"]; set => this["CurrentReadingChartHeight"] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("12")]
+        public float CurrentReadingTitleFontSize { get => (float)this["CurrentReadingTitleFontSize"]; set => this["CurrentReadingTitleFontSize"] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("14")]
+        public float CurrentReadingValueFontSize { get => (float)this["CurrentReadingValueFontSize"]; set => this["CurrentReadingValueFontSize"] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("800")]
+        public int AutoDownloadChartWidth { get => (int)this["AutoDownloadChartWidth"]; set => this["AutoDownloadChartWidth"] = value; }
+
+        [UserScopedSetting, DefaultSettingValue("400")]
+        public int AutoDownloadChartHeight { get => (int)this["AutoDownloadChartHeight"]; set => this["AutoDownloadChartHeight"] = value; }
     }
 }
