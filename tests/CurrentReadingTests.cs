@@ -1,0 +1,109 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using DeviceStandIn;
+using Xunit;
+using ZedGraph;
+using Label = System.Windows.Forms.Label;
+
+namespace TView.Tests
+{
+    [Collection("DeviceDatabase")]
+    public class CurrentReadingTests : IDisposable
+    {
+        private readonly LinkedStandIns _stand_ins = new LinkedStandIns();
+
+        public void Dispose()
+        {
+            Temperature.Instance.Setting = Temperature.Units.CELSIUS;
+            _stand_ins.Dispose();
+        }
+
+        [Fact]
+        public void PanelShowsEachSensorsValueInTheColourOfItsAlarmAndGoesWithItsXButton()
+        {
+            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNCR1", Period = 30, Store = 5 }, "Lab", out StandInDevice device);
+            // the window runs on a thread of its own with a message loop, as in the program
+            CurrentReadingWindow window = null;
+            var shown = new System.Threading.ManualResetEvent(false);
+            var ui = new System.Threading.Thread(() =>
+            {
+                window = CurrentReadingWindow.Instance;
+                window.Shown += (sender, e) => shown.Set();
+                Application.Run(window);
+            });
+            ui.SetApartmentState(System.Threading.ApartmentState.STA);
+            ui.Start();
+            Assert.True(shown.WaitOne(LinkedStandIns.WAIT));
+            T OnWindow<T>(Func<T> f) => (T)window.Invoke(f);
+
+            var ports = new PortCollection();
+            ports.Add(new PortConfigurationElement(0));
+            object panel = OnWindow(() => { window.AddChart(id, ports); return Reflect.Field<IList>(window, "chart_panels")[0]; });
+            var thread = Reflect.Field<CurrentReadingThread>(panel, "thread");
+            List<Label> Labels() => Reflect.Field<List<List<Label>>>(panel, "readingLabels")[0];
+
+            LinkedStandIns.WaitFor(() => OnWindow(() => Labels().Count == 2 && Labels()[1].Text.EndsWith("%") && Labels()[0].Text.EndsWith("˚C")));
+            OnWindow(() =>
+            {
+                DeviceCurrentValue temperature = thread.Current.GetValue(0, 0);
+                Color expected = temperature.Alarm == AlarmLimit.HIGH ? Color.Red : temperature.Alarm == AlarmLimit.LOW ? Color.Blue : Color.Green;
+                Assert.Equal(expected, Labels()[0].ForeColor);
+                return true;
+            });
+            Assert.Equal(2, thread.Chart.CurveCount);
+
+            Temperature.Instance.Setting = Temperature.Units.FAHRENHEIT;
+            LinkedStandIns.WaitFor(() => OnWindow(() => Labels()[0].Text.EndsWith("˚F")));
+
+            OnWindow(() =>
+            {
+                Reflect.Click(window, "toggleButton_Click");
+                Assert.Equal("Show Plots", Reflect.Field<Button>(window, "toggleButton").Text);
+                Reflect.Call(window, "xButton_Click", Reflect.Field<Button>(panel, "xButton"), EventArgs.Empty);
+                Assert.Empty(Reflect.Field<IList>(window, "chart_panels"));
+                return true;
+            });
+            Assert.True(thread.DownloadAborted);
+            OnWindow(() => { Reflect.Click(window, "closeButton_Click"); return true; });
+            ui.Join(LinkedStandIns.WAIT);
+        }
+
+        [Fact]
+        public void StatusListsAlarmsLowBatteryAndLostCommunication()
+        {
+            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNCR2", Battery = "LOW", Period = 8 }, "Shed", out StandInDevice device);
+            var chart = new ChartData("Shed", 0, 0, 400, 200, false, LegendPos.Bottom, Color.White);
+            var thread = new CurrentReadingThread(id, chart);
+            var ports = new PortCollection();
+            ports.Add(new PortConfigurationElement(0));
+            thread.SetupPorts(ports);
+            DeviceStatusWindow status = DeviceStatusWindow.Instance;
+            ListView list = Reflect.Field<ListView>(status, "_list");
+
+            LinkedStandIns.WaitFor(() => Texts(list).Any(t => t.StartsWith("High alarm") && t.Contains(", ended ")));
+            Assert.Contains(Texts(list), t => t.StartsWith("Battery low"));
+
+            device.Stop();
+            LinkedStandIns.WaitFor(() => Texts(list).Any(t => t.StartsWith("Communication lost")));
+            thread.AbortDownloading();
+            Assert.NotEqual(DeviceStatusWindow.StatusAllEnum.OK, status.StatusAll);
+        }
+
+        private static List<string> Texts(ListView list)
+        {
+            // the reader threads fill the list while the window has no handle
+            try
+            {
+                return list.Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text).ToList();
+            }
+            catch (Exception)
+            {
+                return new List<string>();
+            }
+        }
+    }
+}
