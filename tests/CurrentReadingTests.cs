@@ -93,12 +93,15 @@ namespace TView.Tests
             Assert.NotEqual(DeviceStatusWindow.StatusAllEnum.OK, status.StatusAll);
         }
 
+        /// <summary>
+        /// The events of the device "Shed": the status window keeps those of earlier tests too.
+        /// </summary>
         private static List<string> Texts(ListView list)
         {
             // the reader threads fill the list while the window has no handle
             try
             {
-                return list.Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text).ToList();
+                return list.Items.Cast<ListViewItem>().Where(item => item.SubItems[0].Text == "Shed").Select(item => item.SubItems[1].Text).ToList();
             }
             catch (Exception)
             {
