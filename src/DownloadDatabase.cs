@@ -251,9 +251,9 @@ namespace TView
         }
 
         /// <summary>
-        /// Only the running reader is given the new settings. The stored Schedules entry and the
-        /// file are left as they are. The exception is thrown after the mutex is released so the
-        /// lock is not left held.
+        /// Takes the stored schedule (from Get) after it was changed: the running reader is given
+        /// the new settings and the file is saved. The exception is thrown after the mutex is
+        /// released so the lock is not left held.
         /// </summary>
         public void Modify(DownloadSchedule ds)
         {
@@ -269,6 +269,7 @@ namespace TView
             _schedule_mutex.ReleaseMutex();
             if (!found)
                 throw new Exception("Tried to modify a schedule that didn't exist");
+            SaveConfiguration();
         }
 
         /// <summary>
@@ -576,8 +577,9 @@ namespace TView
 
                     // Retrieve the current section.
                     config = (DownloadDatabaseConfigurationSection)configuration.GetSection(sectionName);
-                    // This ensures the config file is created if it doesn't already exist.
-                    configuration.Save(ConfigurationSaveMode.Modified);
+                    // This ensures the config file is created if it doesn't already exist. Full,
+                    // because Mono's Modified drops the content of a section that was only read.
+                    configuration.Save(ConfigurationSaveMode.Full);
                     ConfigurationManager.RefreshSection(sectionName);
 
                     // If the stored version of the setting has the correct type, then cast it.
@@ -675,11 +677,13 @@ namespace TView
                 // Open the configuration file using the file mappiong.
                 ExeConfigurationFileMap mapping = new ExeConfigurationFileMap();
                 mapping.ExeConfigFilename = GetRoamingConfigFilename();
-                Configuration configuration = ConfigurationManager.OpenMappedExeConfiguration(
-                    mapping, ConfigurationUserLevel.None);
+                Configuration configuration;
 
+                // Mono already refuses a file that does not parse when opening it
                 try
                 {
+                    configuration = ConfigurationManager.OpenMappedExeConfiguration(
+                        mapping, ConfigurationUserLevel.None);
                     config = (DownloadDatabaseConfigurationSection)configuration.GetSection(sectionName);
                 }
                 catch
@@ -724,7 +728,9 @@ namespace TView
                     for (int i = 0; i < Schedules.Count; i++)
                         config.DownloadDatabaseElement.Add(Schedules[i]);
                 }
-                configuration.Save(ConfigurationSaveMode.Modified);
+                // Full, because Mono's Modified leaves out what was loaded with its default
+                // value, and so the port 0 entry of a loaded schedule.
+                configuration.Save(ConfigurationSaveMode.Full);
                 ConfigurationManager.RefreshSection(sectionName);
 
                 Debug.log("Configuration file is: " + configuration.FilePath);

@@ -6,7 +6,8 @@ namespace TView
     static class Program
     {
         /// <summary>
-        /// The start: the device database, the device links, then the device management window.
+        /// The start: the device database, the device links, the backup schedules with their
+        /// readers, then the device management window.
         /// </summary>
         [STAThread]
         static void Main(string[] args)
@@ -16,6 +17,7 @@ namespace TView
             MessageQueue.SetReceiver(message => message.Show());
             DeviceDatabase.Instantiate();
             DeviceLinkDatabase.Instance.Start();
+            DownloadDatabase.Instantiate();
             Application.Run(new TV2ManagerWindow());
             TViewExit.Shutdown();
         }
