@@ -4,11 +4,20 @@ using System.IO;
 namespace TView
 {
     /// <summary>
-    /// The program's log (a file in LogFile's folder) and its status line.
+    /// The program's log (a file in LogFile's folder) and the main window's status line.
     /// </summary>
     public static class Debug
     {
         private static readonly object _sync = new object();
+        private static PlotWindow _window;
+
+        /// <summary>
+        /// Status texts go to the main window's status line from now on.
+        /// </summary>
+        public static void SetHandles(PlotWindow window)
+        {
+            _window = window;
+        }
 
         public static void log(string text)
         {
@@ -26,6 +35,8 @@ namespace TView
         public static void status(string text)
         {
             log(text);
+            PlotWindow window = _window;
+            if (window != null) window.debug(text);
         }
     }
 }
