@@ -85,6 +85,9 @@ namespace TView {
             _device_data_ids = null;
             _closing     = false;
             FormClosing += CurrentReadingWindow_FormClosing;
+            // Mono scales the panel again after the resize that its font scaling raises, and it
+            // then covers the buttons: it is sized again once the window shows
+            Shown += CurrentReadingWindow_Resize;
         }
 
         /// <summary>
