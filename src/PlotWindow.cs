@@ -647,8 +647,9 @@ namespace TView
                 else if (result == DialogResult.Cancel) return false;
             }
 
-            // The tab and its ChartData are removed at the same index, so both lists stay in step.
+            // The tab and its ChartData are removed at the same index, so the lists stay in step.
             tabControl1.Controls.RemoveAt(index);
+            tabs.RemoveAt(index);
             _chart_data.RemoveAt(index);
             // When the closed tab was at or left of the selection, the selection moves to the tab
             // that now fills the slot, or to the new last tab when the closed tab was the last
