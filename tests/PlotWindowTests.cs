@@ -172,7 +172,7 @@ namespace TView.Tests
             Start();
             // the device list takes the named device, and its sensor list fills the port list
             LinkedStandIns.WaitFor(() => OnWindow(() => Field<ComboBox>("portComboBox").Items.Count == 5
-                && (int)Reflect.Call(_window, "GetSelectedDeviceDataID") == id));
+                && (int)Reflect.Call(_window, "GetSelectedDeviceDataID") == id && Field<Button>("downloadButton").Text == "Click to Download"));
             OnWindow(() =>
             {
                 Assert.Equal("Lab", Field<ComboBox>("deviceComboBox").Text);
@@ -206,9 +206,11 @@ namespace TView.Tests
                 Field<DateTimePicker>("end_time_picker").Value = last;
                 // "Sensor 2" is port 1
                 Field<ComboBox>("portComboBox").SelectedIndex = 2;
-                Reflect.Click(_window, "downloadButton_Click");
                 return true;
             });
+            // each choice asks the device for its sensor list, and the button offers Abort meanwhile
+            LinkedStandIns.WaitFor(() => OnWindow(() => Field<Button>("downloadButton").Text == "Click to Download"));
+            OnWindow(() => { Reflect.Click(_window, "downloadButton_Click"); return true; });
             LinkedStandIns.WaitFor(() => OnWindow(() => Field<Button>("downloadButton").Text == "Click to Download" && Charts[0].CurveCount > 0));
             List<Curve> curves = OnWindow(() => Charts[0].GetCurves());
             Assert.Equal(2, curves.Count);
