@@ -77,7 +77,7 @@ namespace TView
                 {
                     string sensor = port < sensors.Count() && sensors[port].SensorName != "" ? sensors[port].SensorName : "Sensor " + (port + 1);
                     _list.Items.Add(new ListViewItem(new[] { sensor, DeviceChannelTypeConvert.Name(limits.ChannelType),
-                        Shown(limits.ChannelType, limits.Low), Shown(limits.ChannelType, limits.High) }));
+                        InDisplayUnit(limits.ChannelType, limits.Low), InDisplayUnit(limits.ChannelType, limits.High) }));
                 }
             }
         }
@@ -86,7 +86,7 @@ namespace TView
         /// A limit in the display unit: temperatures in degrees C or F, pressures in inches of
         /// water (as the device reads them) or hPa.
         /// </summary>
-        private static string Shown(DeviceChannelType type, double? limit)
+        private static string InDisplayUnit(DeviceChannelType type, double? limit)
         {
             if (!limit.HasValue) return "none";
             double value = limit.Value;
