@@ -236,7 +236,7 @@ namespace TView
                     deviceComboBox.Items.Add(data.Name);
                     _deviceComboBoxIDs.Add(data.ID);
                     if (data.ID == selected_device_data_id)
-                        index_to_select = index;
+                        index_to_select = deviceComboBox.Items.Count - 1;
                 }
 
                 if (deviceComboBox.Items.Count > 0)
