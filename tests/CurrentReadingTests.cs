@@ -26,19 +26,13 @@ namespace TView.Tests
         public void PanelShowsEachSensorsValueInTheColourOfItsAlarmAndGoesWithItsXButton()
         {
             int id = _stand_ins.Linked(new StandInOptions { Serial = "SNCR1", Period = 30, Store = 5 }, "Lab", out StandInDevice device);
-            // the window runs on a thread of its own with a message loop, as in the program
-            CurrentReadingWindow window = null;
-            var shown = new System.Threading.ManualResetEvent(false);
-            var ui = new System.Threading.Thread(() =>
+            // the window runs on the test's UI thread, shown as the main window's menu shows it
+            T OnWindow<T>(Func<T> f) => _stand_ins.OnUi(f);
+            CurrentReadingWindow window = OnWindow(() =>
             {
-                window = CurrentReadingWindow.Instance;
-                window.Shown += (sender, e) => shown.Set();
-                Application.Run(window);
+                CurrentReadingWindow.Instance.Visible = true;
+                return CurrentReadingWindow.Instance;
             });
-            ui.SetApartmentState(System.Threading.ApartmentState.STA);
-            ui.Start();
-            Assert.True(shown.WaitOne(LinkedStandIns.WAIT));
-            T OnWindow<T>(Func<T> f) => (T)window.Invoke(f);
 
             var ports = new PortCollection();
             ports.Add(new PortConfigurationElement(0));
@@ -69,7 +63,6 @@ namespace TView.Tests
             });
             Assert.True(thread.DownloadAborted);
             OnWindow(() => { Reflect.Click(window, "closeButton_Click"); return true; });
-            ui.Join(LinkedStandIns.WAIT);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using DeviceStandIn;
 using TView.Properties;
 using Xunit;
@@ -12,6 +13,9 @@ namespace TView.Tests
     /// <summary>
     /// Stand-ins that the device links find at addresses of the scan list, with an empty device
     /// database and a short scan interval; everything is put back on Dispose.
+    /// The test's windows and the devices' communication logs run on one thread with a message
+    /// loop: when a second thread runs one, Mono's X11 driver can take the event that a chart's
+    /// scrolling waits for, and the test hangs.
     /// </summary>
     public sealed class LinkedStandIns : IDisposable
     {
@@ -20,9 +24,33 @@ namespace TView.Tests
         private readonly StringCollection _scan_list = Settings.Default.PortRangesToScan;
         private readonly int _scan_interval = Settings.Default.DeviceScanInterval;
         private readonly int _reading_interval = Settings.Default.CurrentReadingInterval;
+        private readonly Thread _ui;
+        private Host _host;
+
+        /// <summary>The UI thread's main form: it stays hidden, and closing it ends the thread.</summary>
+        private sealed class Host : Form
+        {
+            protected override void SetVisibleCore(bool value)
+            {
+                if (!IsHandleCreated) CreateHandle();
+                base.SetVisibleCore(false);
+            }
+        }
 
         public LinkedStandIns()
         {
+            var ready = new ManualResetEvent(false);
+            _ui = new Thread(() =>
+            {
+                _host = new Host();
+                IntPtr handle = _host.Handle;
+                ready.Set();
+                Application.Run(_host);
+            });
+            _ui.SetApartmentState(ApartmentState.STA);
+            _ui.Start();
+            ready.WaitOne();
+            DeviceDatabase.Instance.DeviceAdded += GiveDebugForm;
             Clear();
             Settings.Default.PortRangesToScan = new StringCollection();
             Settings.Default.DeviceScanInterval = 100;
@@ -34,10 +62,27 @@ namespace TView.Tests
             DeviceLinkDatabase.Instance.Stop();
             foreach (StandInDevice device in _devices) device.Stop();
             Clear();
+            DeviceDatabase.Instance.DeviceAdded -= GiveDebugForm;
+            OnUi(() => { _host.Close(); return true; });
+            _ui.Join(WAIT);
             Settings.Default.PortRangesToScan = _scan_list;
             Settings.Default.DeviceScanInterval = _scan_interval;
             Settings.Default.CurrentReadingInterval = _reading_interval;
             Settings.Default.Save();
+        }
+
+        public T OnUi<T>(Func<T> f) => (T)_host.Invoke(f);
+
+        /// <summary>A device's communication log is made on the test's UI thread before its link logs.</summary>
+        private void GiveDebugForm(DeviceDatabase sender, int device_data_id)
+        {
+            DeviceData data = sender.Get(device_data_id);
+            Reflect.Set(data, "_debug_form", OnUi(() =>
+            {
+                var form = new DeviceComDebugForm();
+                form.Show();
+                return form;
+            }));
         }
 
         private static void Clear()

@@ -27,6 +27,11 @@ namespace TView.Tests
             return (T)target.GetType().GetField(name, Any).GetValue(target);
         }
 
+        public static void Set(object target, string name, object value)
+        {
+            target.GetType().GetField(name, Any).SetValue(target, value);
+        }
+
         public static T GetStatic<T>(System.Type type, string name)
         {
             return (T)type.GetField(name, Any).GetValue(null);

@@ -49,8 +49,8 @@ namespace TView.Tests
                     }
                 }
             }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
+            // a listener stopped before the first accept says "Not listening"
+            catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is InvalidOperationException) { }
         }
 
         public void Dispose()

@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceStandIn;
+using Xunit;
+using ZedGraph;
+using Label = System.Windows.Forms.Label;
+
+namespace TView.Tests
+{
+    /// <summary>
+    /// The main window, run on the test's UI thread with a message loop as Program runs it. The user
+    /// information is given first, so the start does not wait for it; the window's exit (which
+    /// shuts the whole program down) is unhooked before the test closes the window.
+    /// </summary>
+    [Collection("DeviceDatabase")]
+    public class PlotWindowTests : IDisposable
+    {
+        private readonly LinkedStandIns _stand_ins = new LinkedStandIns();
+        private readonly string _file = Path.Combine(Path.GetTempPath(), "plotwindow-" + Guid.NewGuid().ToString("N") + ".txv");
+        private readonly string _user = Properties.Settings.Default.UserName;
+        private readonly string _pass = Properties.Settings.Default.UserPassword;
+        private PlotWindow _window;
+
+        public void Dispose()
+        {
+            if (_window != null)
+            {
+                OnWindow(() =>
+                {
+                    Unhook(_window, "FormClosing", "PlotWindow_FormClosing");
+                    foreach (string e in new[] { "DeviceAdded", "DeviceNamed", "DeviceRemoved", "DeviceRemoving" })
+                        Unhook(DeviceDatabase.Instance, e, e + "Handler");
+                    Unhook(TViewDownloadActionList.Instance, "Started", "Instance_Started");
+                    Unhook(TViewDownloadActionList.Instance, "Complete", "Instance_Complete");
+                    foreach (string e in new[] { "StatusUpdate", "StatusItemAdded", "StatusItemDeleted" })
+                        Unhook(DeviceStatusWindow.Instance, e, e);
+                    Unhook(Temperature.Instance, "SettingChanged", "TemperatureSettingChanged");
+                    Unhook(Pressure.Instance, "SettingChanged", "PressureSettingChanged");
+                    Unhook(UserInfo.Instance, "Changed", "userInfoWindowClosed");
+                    MessageQueue.SetReceiver(null);
+                    Debug.SetHandles(null);
+                    _window.Close();
+                    return true;
+                });
+            }
+            Reflect.SetStatic(typeof(UserInfo), "instance", null);
+            Properties.Settings.Default.UserName = _user;
+            Properties.Settings.Default.UserPassword = _pass;
+            Temperature.Instance.Setting = Temperature.Units.CELSIUS;
+            _stand_ins.Dispose();
+            File.Delete(_file);
+        }
+
+        private void Unhook(object source, string name, string handler)
+        {
+            var e = source.GetType().GetEvent(name);
+            e.RemoveEventHandler(source, Delegate.CreateDelegate(e.EventHandlerType, _window, handler));
+        }
+
+        private void Start(params string[] args)
+        {
+            var shown = new ManualResetEvent(false);
+            _window = _stand_ins.OnUi(() =>
+            {
+                Reflect.SetStatic(typeof(UserInfo), "instance", null);
+                UserInfo info = UserInfo.Instance;
+                Reflect.Field<TextBox>(info, "userTextBox").Text = "ann";
+                Reflect.Field<TextBox>(info, "passTextBox").Text = "pw 1";
+                Reflect.Click(info, "okButton_Click");
+                var window = new PlotWindow(args);
+                window.Shown += (sender, e) => shown.Set();
+                window.Show();
+                return window;
+            });
+            Assert.True(shown.WaitOne(LinkedStandIns.WAIT));
+        }
+
+        private T OnWindow<T>(Func<T> f) => _stand_ins.OnUi(f);
+        private T Field<T>(string name) => Reflect.Field<T>(_window, name);
+        private List<ChartData> Charts => Field<List<ChartData>>("_chart_data");
+        private string[] TabTexts => Field<TabControl>("tabControl1").TabPages.Cast<TabPage>().Select(p => p.Text).ToArray();
+
+        /// <summary>
+        /// Clicks Download once the device's sensor list has come (the button offers Abort while
+        /// it is asked for), and waits until the download and its callback have ended.
+        /// </summary>
+        private List<Curve> Download()
+        {
+            LinkedStandIns.WaitFor(() => OnWindow(() => Field<Button>("downloadButton").Text == "Click to Download"));
+            var done = new ManualResetEvent(false);
+            TViewDownloadActionList.CompleteDelegate complete = action => { if (action.DownloadAllData || action.DownloadData) done.Set(); };
+            TViewDownloadActionList.Instance.Complete += complete;
+            try
+            {
+                OnWindow(() =>
+                {
+                    Reflect.Click(_window, "downloadButton_Click");
+                    Assert.Equal("Abort Download", Field<Button>("downloadButton").Text);
+                    return true;
+                });
+                Assert.True(done.WaitOne(LinkedStandIns.WAIT));
+            }
+            finally
+            {
+                TViewDownloadActionList.Instance.Complete -= complete;
+            }
+            return OnWindow(() => Charts[0].GetCurves());
+        }
+
+        private void WriteChart(string title)
+        {
+            var chart = new ChartData(title, 0, 0, 600, 400, true, LegendPos.BottomCenter, Color.Yellow);
+            for (int port = 0; port < 2; port++)
+            {
+                var curve = new Curve("Freezer " + port, 3, port, DeviceChannelType.DEVICE_CHANNEL_TYPE_TEMPERATURE);
+                curve.AddPoint(new DateTime(2024, 5, 1, 12, 0, 0), -18 + port);
+                curve.AddPoint(new DateTime(2024, 5, 1, 12, 1, 0), -17 + port);
+                chart.AddCurve(curve);
+            }
+            txv.write(chart, _file, "ann", "pw 1");
+        }
+
+        [Fact]
+        public void StartOpensChart1AndTheFilesNamedOnTheCommandLineOnceUserInformationIsGiven()
+        {
+            WriteChart("Freezers");
+            Start(_file);
+            OnWindow(() =>
+            {
+                // the default "Chart 1" made way for the chart file, read with the user's password
+                Assert.Equal(new[] { "Freezers" }, TabTexts);
+                Assert.Equal(2, Charts[0].CurveCount);
+                Assert.Equal(Path.GetFullPath(_file), Charts[0].Filename);
+                Assert.Equal("Encrypted", Field<Label>("dataEncryptedText").Text.Trim());
+                Assert.Equal("Signature Verified", Field<Label>("dataSignedText").Text.Trim());
+                Assert.False(UserInfo.Instance.Visible);
+                Assert.True(_window.Enabled);
+
+                Reflect.Click(_window, "NewChartMenuItem_Click");
+                Assert.Equal(new[] { "Freezers", "Chart 1" }, TabTexts);
+                return true;
+            });
+        }
+
+        [Fact]
+        public void ChartsAreAddedClosedRenamedAndTheirPlotsMovedOrRemoved()
+        {
+            Start();
+            WriteChart("Freezers");
+            OnWindow(() =>
+            {
+                Reflect.Click(_window, "NewChartMenuItem_Click");
+                Assert.Equal(new[] { "Chart 1", "Chart 2" }, TabTexts);
+                // Close Chart 1 (empty: nothing asked), then rename the tab left through its window
+                Field<TabControl>("tabControl1").SelectedIndex = 0;
+                Reflect.Click(_window, "CloseChartMenuItem_Click");
+                Assert.Equal(new[] { "Chart 2" }, TabTexts);
+                Reflect.Call(_window, "tabControl1_MouseClick", null, null);
+                var rename = Field<TabRenameWindow>("trw");
+                Assert.False(_window.Enabled);
+                Reflect.Field<TextBox>(rename, "titleTextBox").Text = "Cold room";
+                Reflect.Click(rename, "okButton_Click");
+                Assert.Equal(new[] { "Cold room" }, TabTexts);
+                Assert.Equal("Cold room", Charts[0].Title);
+                Assert.True(_window.Enabled);
+
+                // the chart's context menu: move the first plot to a new chart, remove the other
+                Reflect.Call(_window, "OpenChart", _file);
+                Assert.Equal(new[] { "Cold room", "Freezers" }, TabTexts);
+                Reflect.Call(_window, "MoveCurve", null, EventArgs.Empty);
+                var move = Field<EditCurvesWindow>("ecw");
+                Reflect.Field<CheckedListBox>(move, "curvesListBox").SetItemChecked(0, true);
+                Reflect.Field<RadioButton>(move, "newChartRadioButton").Checked = true;
+                Reflect.Click(move, "okButton_Click");
+                Assert.Equal(new[] { "Cold room", "Freezers", "Chart 1" }, TabTexts);
+                Assert.Equal("Freezer 1", Charts[1].GetCurves().Single().Name);
+                Assert.Equal("Freezer 0", Charts[2].GetCurves().Single().Name);
+
+                Reflect.Call(_window, "RemoveCurveFromGraph", null, EventArgs.Empty);
+                var remove = Field<RemoveCurvesWindow>("rcw");
+                Reflect.Field<CheckedListBox>(remove, "curvesListBox").SetItemChecked(0, true);
+                Reflect.Click(remove, "okButton_Click");
+                Assert.Equal(0, Charts[1].CurveCount);
+                Assert.True(_window.Enabled);
+                return true;
+            });
+        }
+
+        [Fact]
+        public void DownloadOfAllDataPutsACurvePerChannelOnTheChartAndTheButtonOffersAbortMeanwhile()
+        {
+            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW1", Store = 5 }, "Lab", out StandInDevice device);
+            Start();
+            // the device list takes the named device, and its sensor list fills the port list
+            LinkedStandIns.WaitFor(() => OnWindow(() => Field<ComboBox>("portComboBox").Items.Count == 5));
+            Assert.Equal("Lab", OnWindow(() => Field<ComboBox>("deviceComboBox").Text));
+            List<Curve> curves = Download();
+            // port 1: temperature and humidity, port 2: temperature and pressure
+            Assert.Equal(new[] { 0, 0, 1, 1 }, curves.Select(c => c.Port).OrderBy(p => p));
+            Assert.All(curves, c => Assert.True(c.DeviceDataID == id && c.NumPoints > 100));
+        }
+
+        [Fact]
+        public void ACustomRangeFromThePickersLimitsTheDownload()
+        {
+            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW2", Store = 5 }, "Shed", out StandInDevice device);
+            Start();
+            LinkedStandIns.WaitFor(() => OnWindow(() => Field<ComboBox>("portComboBox").Items.Count == 5));
+            DateTime start = DateTime.Now.AddMinutes(-10), last = DateTime.Now.AddMinutes(-5);
+            OnWindow(() =>
+            {
+                // Last Week sets the pickers to the week up to now
+                Field<RadioButton>("lastWeekRadioButton").Checked = true;
+                Assert.Equal(DateTime.Now.AddDays(-7).Date, Field<DateTimePicker>("start_date_picker").Value.Date);
+                Field<RadioButton>("customRadioButton").Checked = true;
+                Field<DateTimePicker>("start_date_picker").Value = start;
+                Field<DateTimePicker>("start_time_picker").Value = start;
+                Field<DateTimePicker>("end_date_picker").Value = last;
+                Field<DateTimePicker>("end_time_picker").Value = last;
+                return true;
+            });
+            List<Curve> curves = Download();
+            Assert.Equal(4, curves.Count);
+            // one sample each 5 s over the 5 minutes (the pickers keep whole seconds)
+            Assert.All(curves, c => Assert.InRange(c.NumPoints, 59, 61));
+            Assert.All(curves.SelectMany(c => c.GetPoints()), p => Assert.InRange(p.Time, start.AddSeconds(-1), last));
+        }
+
+        [Fact]
+        public void ViewItemsAndUnitBoxesApplyToTheCharts()
+        {
+            Start();
+            OnWindow(() =>
+            {
+                Reflect.Click(_window, "NewChartMenuItem_Click");
+                Field<ToolStripMenuItem>("rightToolStripMenuItem").Checked = true;
+                Reflect.Click(_window, "rightToolStripMenuItem_Click");
+                Assert.All(Charts, c => Assert.Equal(LegendPos.Right, Reflect.Field<LegendPos>(c, "_legend_position")));
+                Assert.False(Field<ToolStripMenuItem>("bottomToolStripMenuItem").Checked);
+
+                // a typed limit keeps its temperature when the display switches to degrees F
+                Field<TextBox>("maxTemperatureTextBox").Text = "30";
+                Field<CheckBox>("displayInFCheckBox").Checked = true;
+                Assert.Equal(Temperature.Units.FAHRENHEIT, Temperature.Instance.Setting);
+                Assert.Equal("86", Field<TextBox>("maxTemperatureTextBox").Text);
+
+                Reflect.Click(_window, "aboutToolStripMenuItem_Click");
+                Assert.False(_window.Enabled);
+                Field<AboutWindow>("_about").Close();
+                Assert.True(_window.Enabled);
+                return true;
+            });
+        }
+    }
+}
