@@ -690,6 +690,8 @@ namespace TView
 
         private void Form1_Load(object sender, EventArgs e)
         {
+            // Mono raises Load again when Run in System Tray recreates the window's handle
+            if (tabs != null) return;
             myInitializeComponent();
             Chart_Add(0);
             this.tabControl1.SelectedIndex = 0;

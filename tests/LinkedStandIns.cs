@@ -92,7 +92,8 @@ namespace TView.Tests
         }
 
         /// <summary>
-        /// Starts a listed stand-in, waits for the links to add it, names it; returns its ID.
+        /// Starts a listed stand-in, waits for the links to add it, names it unless the name is
+        /// null; returns its ID.
         /// </summary>
         public int Linked(StandInOptions options, string name, out StandInDevice device)
         {
@@ -104,7 +105,7 @@ namespace TView.Tests
             DeviceData data = null;
             WaitFor(() => (data = DeviceDatabase.Instance.Devices.Cast<DeviceData>().FirstOrDefault(d => d.SerialNumber == options.Serial)) != null
                 && DeviceLinkDatabase.Instance.Get(data.ID) != null);
-            data.Name = name;
+            if (name != null) data.Name = name;
             return data.ID;
         }
 

@@ -42,6 +42,9 @@ namespace TView.Tests
                     Unhook(Temperature.Instance, "SettingChanged", "TemperatureSettingChanged");
                     Unhook(Pressure.Instance, "SettingChanged", "PressureSettingChanged");
                     Unhook(UserInfo.Instance, "Changed", "userInfoWindowClosed");
+                    // a device editor stays subscribed after it closes, and would close again
+                    if (Field<DeviceManagerWindow>("dm") != null)
+                        Unhook(DeviceDatabase.Instance, "DeviceRemoved", "DeviceRemoved", Field<DeviceManagerWindow>("dm"));
                     MessageQueue.SetReceiver(null);
                     Debug.SetHandles(null);
                     _window.Close();
@@ -56,10 +59,10 @@ namespace TView.Tests
             File.Delete(_file);
         }
 
-        private void Unhook(object source, string name, string handler)
+        private void Unhook(object source, string name, string handler, object target = null)
         {
             var e = source.GetType().GetEvent(name);
-            e.RemoveEventHandler(source, Delegate.CreateDelegate(e.EventHandlerType, _window, handler));
+            e.RemoveEventHandler(source, Delegate.CreateDelegate(e.EventHandlerType, target ?? _window, handler));
         }
 
         private void Start(params string[] args)
@@ -253,6 +256,138 @@ namespace TView.Tests
                 Assert.False(_window.Enabled);
                 Field<AboutWindow>("_about").Close();
                 Assert.True(_window.Enabled);
+                return true;
+            });
+        }
+
+        [Fact]
+        public void ADeviceFoundForTheFirstTimeIsNamedInTheEditorThenGetsItsBackupSchedule()
+        {
+            Start();
+            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW5" }, null, out StandInDevice device);
+            DeviceManagerWindow editor = null;
+            LinkedStandIns.WaitFor(() => OnWindow(() => (editor = Field<DeviceManagerWindow>("dm")) != null && editor.Visible));
+            OnWindow(() =>
+            {
+                Assert.False(_window.Enabled);
+                Assert.Empty(Field<ComboBox>("deviceComboBox").Items);
+                Reflect.Field<TextBox>(editor, "deviceNameTextBox").Text = "Cellar";
+                Reflect.Click(editor, "okButton_Click");
+                Assert.Equal("Cellar", DeviceDatabase.Instance.DeviceName(id));
+                Assert.Equal(new[] { "Cellar" }, Field<ComboBox>("deviceComboBox").Items.Cast<string>());
+                DownloadScheduleWindow schedule = Application.OpenForms.OfType<DownloadScheduleWindow>().Single();
+                Assert.False(_window.Enabled);
+                schedule.Close();
+                Assert.True(_window.Enabled);
+                return true;
+            });
+        }
+
+        [Fact]
+        public void TheDeviceSelectionLeadsToTheEditorTheAlarmLimitsOrTheCommunicationLog()
+        {
+            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW6" }, "Lab", out StandInDevice device);
+            Start();
+            void Select(string menu_item)
+            {
+                Reflect.Click(_window, menu_item);
+                Assert.False(_window.Enabled);
+                var selection = Field<DeviceSelectionWindow>("dsw");
+                Reflect.Field<ListBox>(selection, "deviceListBox").SelectedIndex = 0;
+                Reflect.Click(selection, "okButton_Click");
+            }
+            AlarmSettings alarms = OnWindow(() =>
+            {
+                Select("manageThermaViewerDevicesToolStripMenuItem_Click");
+                var editor = Field<DeviceManagerWindow>("dm");
+                Assert.Equal("Lab", Reflect.Field<TextBox>(editor, "deviceNameTextBox").Text);
+                Reflect.Click(editor, "cancelButton_Click");
+                Assert.True(_window.Enabled);
+
+                Select("communicationDiagnosticsWindowToolStripMenuItem_Click");
+                Assert.True(DeviceDatabase.Instance.Get(id).DebugFormVisible);
+                Assert.True(_window.Enabled);
+                DeviceDatabase.Instance.Get(id).DebugFormVisible = false;
+
+                Select("alarmSettingsToolStripMenuItem_Click");
+                return Field<AlarmSettings>("asw");
+            });
+            ListView limits = Reflect.Field<ListView>(alarms, "_list");
+            LinkedStandIns.WaitFor(() => OnWindow(() => limits.Items.Count > 0));
+            OnWindow(() =>
+            {
+                Assert.Equal("Alarm limits of Lab", Reflect.Field<Label>(alarms, "_status").Text);
+                alarms.Close();
+                Assert.True(_window.Enabled);
+                return true;
+            });
+        }
+
+        [Fact]
+        public void MenuWindowsOpenAndTheMainWindowWaitsForThoseThatAskForInput()
+        {
+            Start();
+            OnWindow(() =>
+            {
+                Reflect.Click(_window, "ScheduleUploadToolStripMenuItem_Click");
+                Assert.False(_window.Enabled);
+                Field<DownloadScheduleManager>("_download_schedule_manager").Close();
+                Assert.True(_window.Enabled);
+
+                Reflect.Click(_window, "ChangeUserInformationToolStripMenuItem_Click");
+                Assert.True(UserInfo.Instance.Visible);
+                Reflect.Click(UserInfo.Instance, "okButton_Click");
+                Assert.True(_window.Enabled);
+
+                Reflect.Click(_window, "emailAlertsToolStripMenuItem1_Click");
+                Assert.False(_window.Enabled);
+                EmailAlertHistoryWindow.Instance.Close();
+                Assert.True(_window.Enabled);
+
+                Reflect.Click(_window, "manageTV2DevicesToolStripMenuItem_Click");
+                Reflect.Click(_window, "communicationSetupToolStripMenuItem_Click");
+                Reflect.Click(_window, "currentReadingToolStripMenuItem_Click");
+                Debug.log("diagnostics line");
+                Reflect.Click(_window, "tViewDiagnosticsWindowToolStripMenuItem_Click");
+                var shown = new[] { typeof(TV2ManagerWindow), typeof(PortToScanWindow), typeof(CurrentReadingWindow), typeof(TViewDiagnosticsWindow) };
+                List<Form> open = Application.OpenForms.Cast<Form>().Where(f => shown.Contains(f.GetType()) && f.Visible).ToList();
+                Assert.Equal(shown, open.Select(f => f.GetType()).OrderBy(t => Array.IndexOf(shown, t)));
+                Assert.Contains("diagnostics line", Reflect.Field<TextBox>(open.Last(), "logTextBox").Text);
+                CurrentReadingWindow.DestroyInstance();
+                open.ForEach(f => f.Close());
+                Assert.True(_window.Enabled);
+
+                // the status button lists every event, the alarm log only the alarms
+                Reflect.Click(_window, "alarmLogToolStripMenuItem_Click");
+                Assert.Equal(DeviceStatusWindow.Filter.ALARMS, Reflect.Field<DeviceStatusWindow.Filter>(DeviceStatusWindow.Instance, "_filter"));
+                Reflect.Click(_window, "statusButton_Click");
+                Assert.Equal(DeviceStatusWindow.Filter.ALL, Reflect.Field<DeviceStatusWindow.Filter>(DeviceStatusWindow.Instance, "_filter"));
+                Assert.True(DeviceStatusWindow.Instance.Visible);
+                // the status window belongs to this thread now: a later test makes its own
+                DeviceStatusWindow.Instance.Dispose();
+                Reflect.SetStatic(typeof(DeviceStatusWindow), "instance", null);
+                return true;
+            });
+        }
+
+        [Fact]
+        public void RunInSystemTrayHidesTheWindowBehindAnIconThatBringsItBack()
+        {
+            Start();
+            OnWindow(() =>
+            {
+                Reflect.Click(_window, "runInSystemTrayToolStripMenuItem1_Click");
+                Assert.False(_window.Visible);
+                NotifyIcon icon = Field<NotifyIcon>("_tray_icon");
+                Assert.True(icon.Visible);
+                Reflect.Call(_window, "_tray_icon_Click", icon, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+                Assert.False(_window.Visible);
+                Reflect.Call(_window, "_tray_icon_Click", icon, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                Assert.True(_window.Visible);
+                Assert.Null(Field<NotifyIcon>("_tray_icon"));
+                // the window comes back as it was, not loaded a second time
+                Assert.Equal(new[] { "Chart 1" }, TabTexts);
+                Assert.Single(Charts);
                 return true;
             });
         }
