@@ -198,8 +198,19 @@ namespace TView.Tests
         public void DownloadOfAllDataPutsACurvePerChannelOnTheChartAndTheButtonOffersAbortMeanwhile()
         {
             int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW1", Store = 5 }, "Lab", out StandInDevice device);
+            DeviceDatabase.Instance.Add(new DeviceInfo { DeviceType = DeviceType.TV2N, SerialNumber = "SNPW0" }, new DeviceIPPort("127.0.0.1", "1")).Name = "Store";
             Start();
-            // the device list takes the named device, and its sensor list fills the port list
+            OnWindow(() =>
+            {
+                // a device without a link is listed (greyed) but cannot be chosen
+                ComboBox devices = Field<ComboBox>("deviceComboBox");
+                devices.SelectedIndex = devices.Items.IndexOf("Store");
+                Assert.Equal(-1, devices.SelectedIndex);
+                Assert.False(Field<Button>("downloadButton").Enabled);
+                devices.SelectedIndex = devices.Items.IndexOf("Lab");
+                return true;
+            });
+            // the device's sensor list fills the port list
             LinkedStandIns.WaitFor(() => OnWindow(() => Field<ComboBox>("portComboBox").Items.Count == 5));
             Assert.Equal("Lab", OnWindow(() => Field<ComboBox>("deviceComboBox").Text));
             List<Curve> curves = Download();
@@ -346,10 +357,11 @@ namespace TView.Tests
 
                 Reflect.Click(_window, "manageTV2DevicesToolStripMenuItem_Click");
                 Reflect.Click(_window, "communicationSetupToolStripMenuItem_Click");
+                Reflect.Click(_window, "registerTViewToolStripMenuItem_Click");
                 Reflect.Click(_window, "currentReadingToolStripMenuItem_Click");
                 Debug.log("diagnostics line");
                 Reflect.Click(_window, "tViewDiagnosticsWindowToolStripMenuItem_Click");
-                var shown = new[] { typeof(TV2ManagerWindow), typeof(PortToScanWindow), typeof(CurrentReadingWindow), typeof(TViewDiagnosticsWindow) };
+                var shown = new[] { typeof(TV2ManagerWindow), typeof(PortToScanWindow), typeof(TViewRegistrationForm), typeof(CurrentReadingWindow), typeof(TViewDiagnosticsWindow) };
                 List<Form> open = Application.OpenForms.Cast<Form>().Where(f => shown.Contains(f.GetType()) && f.Visible).ToList();
                 Assert.Equal(shown, open.Select(f => f.GetType()).OrderBy(t => Array.IndexOf(shown, t)));
                 Assert.Contains("diagnostics line", Reflect.Field<TextBox>(open.Last(), "logTextBox").Text);
