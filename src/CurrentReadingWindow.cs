@@ -488,9 +488,10 @@ namespace TView {
             if (panel == null) return;
 
             // previous device is being overwritten so warn user that previous data is lost
+            // The boxes are shown by the UI thread: under Mono a message loop on another thread can hang the windows.
             if (panel.Initialized) {
-                MessageBox.Show("Device " + panel.deviceLabel.Text + " was swapped with another device.  Old data erased!", 
-                                "Device changed", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                Invoke(new Action(() => MessageBox.Show("Device " + panel.deviceLabel.Text + " was swapped with another device.  Old data erased!", 
+                                "Device changed", MessageBoxButtons.OK, MessageBoxIcon.Warning)));
             }
 
             panel.Initialized = true;
@@ -720,10 +721,10 @@ namespace TView {
                 // the id makes DownloadComplete take its last branch, which re-enables Add without
                 // opening the port selector.
                 if (action.DeviceDataID == _selected_device_data_id) {
-                    MessageBox.Show("Unable to download data from TV.  Check connection.", 
+                    Invoke(new Action(() => MessageBox.Show("Unable to download data from TV.  Check connection.", 
                                     "Error downloading TV data.",
                                     MessageBoxButtons.OK,
-                                    MessageBoxIcon.Error);
+                                    MessageBoxIcon.Error)));
 
                     _selected_device_data_id = -1;
                 }

@@ -6,8 +6,9 @@ using System.Windows.Forms;
 namespace TView
 {
     /// <summary>
-    /// The communication log of one device. It runs on its own thread (see DeviceData), so every
-    /// call from another thread is passed to the form's thread. Closing it by hand only hides it.
+    /// The communication log of one device. Its handle is made on the UI thread that first shows it
+    /// (see DeviceData), and every call from another thread is passed to that thread. Closing it by
+    /// hand only hides it.
     /// </summary>
     public class DeviceComDebugForm : Form
     {
@@ -77,11 +78,13 @@ namespace TView
             ShowPending();
         }
 
+        /// <summary>
+        /// Appends the whole log to the file, with the text still waiting for the form's handle.
+        /// </summary>
         public void AppendAllText(string filename)
         {
-            string text = "";
-            if (InvokeRequired) Invoke(new Action(() => text = _log.Text));
-            else text = _log.Text;
+            Func<string> read = () => { lock (_pending) return _log.Text + _pending; };
+            string text = InvokeRequired ? (string)Invoke(read) : read();
             File.AppendAllText(filename, text);
         }
 
@@ -94,15 +97,6 @@ namespace TView
             }
             _closing = true;
             Close();
-        }
-
-        /// <summary>
-        /// Application.Run shows the form: it stays hidden, with its handle made, until asked for.
-        /// </summary>
-        protected override void SetVisibleCore(bool value)
-        {
-            if (!IsHandleCreated) CreateHandle();
-            base.SetVisibleCore(value && _visible);
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)

@@ -14,7 +14,7 @@ namespace TView
     /// <summary>
     /// One device entry in the per-user config file. Setting any property saves the whole database,
     /// except while _no_save is set or when this instance is not the one stored in the database.
-    /// The entry also owns a debug window that runs on its own thread.
+    /// The entry also owns a debug window, made on a thread of its own and run by the UI thread.
     /// </summary>
     public class DeviceData : ConfigurationElement
     {
@@ -22,7 +22,7 @@ namespace TView
         DeviceComDebugForm _debug_form;
 		Thread _debug_form_thread;
 		
-		// debug form handling.  The debug form operates independently, in its own thread, but must coordinate
+		// debug form handling.  The debug form is made on its own thread, but must coordinate
 		// with the application thread to shutdown.
 		object _sync;
 		TViewExit.ShutdownCallbackDelegate _shutdown_callback;
@@ -53,8 +53,8 @@ namespace TView
 		/// </summary>
 		void DebugFormThread()
 		{
-			// NOTE: We have to do a little synchronizing here to prevent the Application.Run from executing before the main thread
-			// is done setting things up.
+			// NOTE: We have to do a little synchronizing here so that the main thread reads the form only once
+			// it is set up.
 			lock (_sync)
 			{
 				DebugForm = new DeviceComDebugForm();
@@ -66,9 +66,9 @@ namespace TView
 				Monitor.Pulse(_sync);	// notify that it's ok to read the form shutdown, we're done setting that...
 			};
 
-			// Runs the message loop outside the lock, because Application.Run does not return
-			// until the form closes.
-			Application.Run(DebugForm);
+			// No message loop runs here: under Mono a second one takes the X events that the main
+			// window's scrolling waits for. The form's handle is made on the UI thread that first
+			// shows it, and the text logged before waits in the form until then.
 		}
 
 		/// <summary>

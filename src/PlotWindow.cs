@@ -697,9 +697,13 @@ namespace TView
             this.tabControl1.SelectedIndex = 0;
             this.tabControl1.DrawMode = TabDrawMode.OwnerDrawFixed;
             this.tabControl1.SelectedIndexChanged += new System.EventHandler(this.tabControl1_SelectedIndexChanged);
-            // Force user to set up authentication
-            ChangeUserInformationToolStripMenuItem_Click(this, null);
-            UserInfo.Instance.cancelButton_Click(this, null);
+            // Force user to set up authentication, once the window is shown: under Mono a window
+            // disabled before it is first shown gets no clicks
+            Shown += (shown_sender, shown_e) =>
+            {
+                ChangeUserInformationToolStripMenuItem_Click(this, null);
+                UserInfo.Instance.cancelButton_Click(this, null);
+            };
             SetSize();
         }
 
@@ -1838,7 +1842,7 @@ namespace TView
             if (e == null)
             {
                 if (action.Curves == null)
-                    MessageBox.Show("No data was downloaded from the selected device.");
+                    MessageBoxShow("No data was downloaded from the selected device.", "", MessageBoxButtons.OK, MessageBoxIcon.None);
                 else
                 {
                     bool has_data = false;
@@ -1859,7 +1863,7 @@ namespace TView
                         }
                     }
                     if (!has_data)
-                        MessageBox.Show("The selected device has no data in the selected time period.  Please check the date/time of the data on the device you wish to download and try again.", "No data to download", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        MessageBoxShow("The selected device has no data in the selected time period.  Please check the date/time of the data on the device you wish to download and try again.", "No data to download", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 SetScaleEnabled();
             }

@@ -13,8 +13,8 @@ namespace TView.Tests
     /// <summary>
     /// Stand-ins that the device links find at addresses of the scan list, with an empty device
     /// database and a short scan interval; everything is put back on Dispose.
-    /// The test's windows and the devices' communication logs run on one thread with a message
-    /// loop: when a second thread runs one, Mono's X11 driver can take the event that a chart's
+    /// The test's windows run on one thread with a message loop, as the program's run on its main
+    /// thread: when a second thread runs one, Mono's X11 driver can take the event that a chart's
     /// scrolling waits for, and the test hangs.
     /// </summary>
     public sealed class LinkedStandIns : IDisposable
@@ -50,7 +50,6 @@ namespace TView.Tests
             _ui.SetApartmentState(ApartmentState.STA);
             _ui.Start();
             ready.WaitOne();
-            DeviceDatabase.Instance.DeviceAdded += GiveDebugForm;
             Clear();
             Settings.Default.PortRangesToScan = new StringCollection();
             Settings.Default.DeviceScanInterval = 100;
@@ -62,7 +61,6 @@ namespace TView.Tests
             DeviceLinkDatabase.Instance.Stop();
             foreach (StandInDevice device in _devices) device.Stop();
             Clear();
-            DeviceDatabase.Instance.DeviceAdded -= GiveDebugForm;
             OnUi(() => { _host.Close(); return true; });
             _ui.Join(WAIT);
             Settings.Default.PortRangesToScan = _scan_list;
@@ -72,18 +70,6 @@ namespace TView.Tests
         }
 
         public T OnUi<T>(Func<T> f) => (T)_host.Invoke(f);
-
-        /// <summary>A device's communication log is made on the test's UI thread before its link logs.</summary>
-        private void GiveDebugForm(DeviceDatabase sender, int device_data_id)
-        {
-            DeviceData data = sender.Get(device_data_id);
-            Reflect.Set(data, "_debug_form", OnUi(() =>
-            {
-                var form = new DeviceComDebugForm();
-                form.Show();
-                return form;
-            }));
-        }
 
         private static void Clear()
         {
