@@ -44,7 +44,7 @@ namespace TView
         };
 
         private readonly object _sync = new object();
-        private readonly List<Curve> _curves = new List<Curve>();
+        private List<Curve> _curves = new List<Curve>();
         // Locked limits, in the units the curves keep.
         private readonly Dictionary<DeviceChannelType, double> _min_lock = new Dictionary<DeviceChannelType, double>();
         private readonly Dictionary<DeviceChannelType, double> _max_lock = new Dictionary<DeviceChannelType, double>();
@@ -115,11 +115,15 @@ namespace TView
             get { lock (_sync) { return _curves.Count; } }
         }
 
+        /// <summary>
+        /// The chart's own list of curves: RemoveCurve takes a curve out of it. AddCurve puts a new
+        /// list in its place, so a list being walked on another thread does not change under it.
+        /// </summary>
         public List<Curve> GetCurves()
         {
             lock (_sync)
             {
-                return new List<Curve>(_curves);
+                return _curves;
             }
         }
 
@@ -134,7 +138,7 @@ namespace TView
         {
             lock (_sync)
             {
-                _curves.Add(curve);
+                _curves = new List<Curve>(_curves) { curve };
                 Modified = true;
             }
             Redraw(true);

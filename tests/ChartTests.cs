@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -90,6 +91,18 @@ namespace TView.Tests
             Assert.Equal("Fridge A Temperature", chart.RemoveCurve(0).Name);
             Assert.Null(chart.GetAxis(DeviceChannelType.DEVICE_CHANNEL_TYPE_TEMPERATURE));
             Assert.Same(pane.YAxisList[0], chart.GetAxis(DeviceChannelType.DEVICE_CHANNEL_TYPE_PRESSURE));
+        }
+
+        [Fact]
+        public void TheDownloadsReplaceLoopTakesOffOnlyThatDevicesCurves()
+        {
+            ChartData chart = TwoCurveChart();
+            chart.AddCurve(new Curve("Shed Temperature", 4, 0, DeviceChannelType.DEVICE_CHANNEL_TYPE_TEMPERATURE));
+            // PlotWindow.downloadData's loop after the Yes to its box (a MessageBox.Show of its own)
+            List<Curve> curves = chart.GetCurves();
+            for (int i = 0; i < curves.Count; i++)
+                if (curves[i].DeviceDataID == 3) { chart.RemoveCurve(i); i--; }
+            Assert.Equal(new[] { "Shed Temperature" }, chart.GetCompleteCurveNames());
         }
 
         [Fact]
