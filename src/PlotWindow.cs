@@ -585,7 +585,7 @@ namespace TView
         {
             cd.CurveAdded += new ChartData.CurveAddedHandler(this.ChartCurveMod);
             cd.CurveRemoved += new ChartData.CurveRemovedHandler(this.ChartCurveMod);
-            _chart_data.Add(cd);
+            _chart_data.Insert(index, cd);
             TabPage tabPage = new TabPage();
             cd.AddToControlCollection(tabPage.Controls);
             tabPage.Location = new System.Drawing.Point(4, 22);
@@ -602,7 +602,7 @@ namespace TView
             // The tabs list must stay in the same order as _chart_data, because SetSize, renameTab
             // and the rename dialog index both by the same position.
             tabs.Insert(index, tabPage);
-            tabControl1.Controls.Add(tabPage);
+            tabControl1.TabPages.Insert(index, tabPage);
 
             // Selecting the new tab is what makes SelectedChart return it straight away, for
             // callers such as OpenChart.

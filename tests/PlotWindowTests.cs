@@ -195,6 +195,22 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void OpenChartPutsTheFileInANewTabNextToTheSelectedOne()
+        {
+            WriteChart("Freezers");
+            Start();
+            OnWindow(() =>
+            {
+                Reflect.Click(_window, "NewChartMenuItem_Click");
+                Field<TabControl>("tabControl1").SelectedIndex = 0;
+                Reflect.Call(_window, "OpenChart", _file);
+                Assert.Equal(new[] { "Chart 1", "Freezers", "Chart 2" }, TabTexts);
+                Assert.Equal(new[] { 0, 2, 0 }, Charts.Select(c => c.CurveCount));
+                return true;
+            });
+        }
+
+        [Fact]
         public void DownloadOfAllDataPutsACurvePerChannelOnTheChartAndTheButtonOffersAbortMeanwhile()
         {
             int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW1", Store = 5 }, "Lab", out StandInDevice device);
