@@ -1193,7 +1193,7 @@ namespace TView
             // Clamps the time picker against the bounds as well. This check uses the value read
             // before the date picker was adjusted.
             if (value.Date <= lower.Date && value.TimeOfDay < lower.TimeOfDay) UpdateDateTimePicker(time_picker, lower);
-            else if (value.Date >= lower.Date && value.TimeOfDay > upper.TimeOfDay) UpdateDateTimePicker(time_picker, upper);
+            else if (value.Date >= upper.Date && value.TimeOfDay > upper.TimeOfDay) UpdateDateTimePicker(time_picker, upper);
         }
 
         private void UpdateDateTimePickers()

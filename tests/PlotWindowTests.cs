@@ -262,6 +262,24 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void TheDevicesRangeKeepsACustomStartTimeWithinIt()
+        {
+            Start();
+            OnWindow(() =>
+            {
+                Field<RadioButton>("customRadioButton").Checked = true;
+                DateTimePicker date = Field<DateTimePicker>("start_date_picker"), time = Field<DateTimePicker>("start_time_picker");
+                DateTime start = new DateTime(2024, 12, 1, 6, 0, 0);
+                date.Value = start;
+                time.Value = start;
+                // the device's range, as the end of a download gives it: up to 10 Dec 02:00
+                Reflect.Call(_window, "LimitDateTimePickers", date, time, new DateTime(2024, 11, 20, 8, 0, 0), new DateTime(2024, 12, 10, 2, 0, 0));
+                Assert.Equal(start, date.Value.Date.Add(time.Value.TimeOfDay));
+                return true;
+            });
+        }
+
+        [Fact]
         public void ViewItemsAndUnitBoxesApplyToTheCharts()
         {
             Start();
