@@ -242,7 +242,6 @@ namespace TView
                 if (deviceComboBox.Items.Count > 0)
                 {
                     deviceComboBox.SelectedIndex = index_to_select;
-                    _selectedDeviceDataID = index_to_select;
                 }
                 else _selectedDeviceDataID = -1;
             }

@@ -211,6 +211,20 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void ADeviceWithoutALinkIsNotChosenAtTheStart()
+        {
+            DeviceDatabase.Instance.Add(new DeviceInfo { DeviceType = DeviceType.TV2N, SerialNumber = "SNPW7" }, new DeviceIPPort("127.0.0.1", "1")).Name = "Store";
+            Start();
+            OnWindow(() =>
+            {
+                Assert.Equal(-1, Field<ComboBox>("deviceComboBox").SelectedIndex);
+                Assert.False(Field<Button>("downloadButton").Enabled);
+                Assert.Equal(-1, Reflect.Call(_window, "GetSelectedDeviceDataID"));
+                return true;
+            });
+        }
+
+        [Fact]
         public void DownloadOfAllDataPutsACurvePerChannelOnTheChartAndTheButtonOffersAbortMeanwhile()
         {
             int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW1", Store = 5 }, "Lab", out StandInDevice device);
