@@ -38,11 +38,14 @@ namespace TView
         private const int ITERATIONS = 10000;
 
         /// <summary>
-        /// Writes the chart neither encrypted nor signed.
+        /// Writes the chart encrypted and signed with the user information (UserInfo); while none
+        /// is kept, neither.
         /// </summary>
         public static void write(ChartData chart, string filename)
         {
-            write(chart, filename, null, null);
+            string user, pass;
+            UserInfo.Instance.GetUserInfo(out user, out pass);
+            write(chart, filename, user, pass);
         }
 
         /// <summary>

@@ -180,7 +180,7 @@ namespace TView.Tests
         public void UnsignedFileReadsWithoutErrorsAndIsNotSigned()
         {
             ChartData chart = TwoCurveChart();
-            txv.write(chart, _file);
+            txv.write(chart, _file, null, null);
             Assert.Contains("point 2024-05-01T12:04:00.0000000 24.5", File.ReadAllLines(_file));
 
             ChartData read = new ChartData("Chart 2", 0, 0, 600, 400, true, LegendPos.BottomCenter, Color.Yellow);

@@ -211,6 +211,22 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void SavingAChangedChartOnCloseWritesItEncryptedAndSigned()
+        {
+            Start();
+            OnWindow(() =>
+            {
+                // what Yes to "Save changes to ...?" of Chart_Close does (the box is modal)
+                txv.write(Charts[0], _file);
+                Reflect.Click(_window, "CloseChartMenuItem_Click");
+                Reflect.Call(_window, "OpenChart", _file);
+                Assert.Equal("Encrypted", Field<Label>("dataEncryptedText").Text.Trim());
+                Assert.Equal("Signature Verified", Field<Label>("dataSignedText").Text.Trim());
+                return true;
+            });
+        }
+
+        [Fact]
         public void ADeviceWithoutALinkIsNotChosenAtTheStart()
         {
             DeviceDatabase.Instance.Add(new DeviceInfo { DeviceType = DeviceType.TV2N, SerialNumber = "SNPW7" }, new DeviceIPPort("127.0.0.1", "1")).Name = "Store";
