@@ -97,7 +97,7 @@ namespace TView
                 catch (Exception e)
                 {
                     Debug.log("Reading device " + device_data_id + " failed: " + e.Message);
-                    CommunicationStatus(false);
+                    ReadFailed();
                 }
             }
             while (!_stop.WaitOne(Properties.Settings.Default.CurrentReadingInterval));
@@ -108,7 +108,7 @@ namespace TView
             DeviceLinkHandle handle = DeviceLinkDatabase.Instance.Get(device_data_id);
             if (handle == null)
             {
-                CommunicationStatus(false);
+                ReadFailed();
                 return;
             }
             DeviceLink link = handle.DeviceLink;
@@ -130,6 +130,20 @@ namespace TView
             DownloadSchedule schedule;
             lock (_sync) { schedule = _schedule; }
             if (schedule != null && !DownloadAborted) Backup(link, schedule);
+        }
+
+        /// <summary>
+        /// The device did not answer: its current values are no longer known, and the update shows
+        /// the window that it waits for the device. The next good read brings the values back.
+        /// </summary>
+        private void ReadFailed()
+        {
+            CommunicationStatus(false);
+            if (Current == null) return;
+            DeviceCurrent waiting = new DeviceCurrent();
+            foreach (List<DeviceCurrentValue> values in Current.Values) waiting.Values.Add(new List<DeviceCurrentValue>(new DeviceCurrentValue[values.Count]));
+            Current = waiting;
+            CurrentUpdateEvent?.Invoke(this);
         }
 
         private void CommunicationStatus(bool okay)

@@ -66,6 +66,30 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void PanelWaitsForAStoppedDeviceAndShowsItsValuesAgainOnceItAnswers()
+        {
+            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNCR3" }, "Loft", out StandInDevice device);
+            T OnWindow<T>(Func<T> f) => _stand_ins.OnUi(f);
+            CurrentReadingWindow window = OnWindow(() =>
+            {
+                CurrentReadingWindow.Instance.Visible = true;
+                return CurrentReadingWindow.Instance;
+            });
+            var ports = new PortCollection();
+            ports.Add(new PortConfigurationElement(0));
+            object panel = OnWindow(() => { window.AddChart(id, ports); return Reflect.Field<IList>(window, "chart_panels")[0]; });
+            string Texts() => OnWindow(() => string.Join("|", Reflect.Field<List<List<Label>>>(panel, "readingLabels")[0].Select(l => l.Text)));
+
+            LinkedStandIns.WaitFor(() => Texts().EndsWith("%"));
+            int port = device.Port;
+            device.Stop();
+            LinkedStandIns.WaitFor(() => Texts() == "Waiting for device to come online...|");
+            device.Start(port);
+            LinkedStandIns.WaitFor(() => Texts().EndsWith("%"));
+            OnWindow(() => { Reflect.Click(window, "closeButton_Click"); return true; });
+        }
+
+        [Fact]
         public void StatusListsAlarmsLowBatteryAndLostCommunication()
         {
             int id = _stand_ins.Linked(new StandInOptions { Serial = "SNCR2", Battery = "LOW", Period = 8 }, "Shed", out StandInDevice device);
