@@ -227,9 +227,10 @@ namespace TView
             deviceName.Visible = enabled;
             alertEmailLabel.Visible = enabled;
             alertEmail.Visible = enabled;
-            // RESET and OK are usable only while device information is shown.
+            // RESET and OK are usable only while device information is shown, OK only with a
+            // location as LocationTextChanged has it.
             resetButton.Enabled = enabled;
-            okButton.Enabled = enabled;
+            okButton.Enabled = enabled && deviceName.Text != "";
         }
 
         /// <summary>

@@ -27,12 +27,18 @@ namespace TView.Tests
             _device.Stop();
         }
 
-        private DeviceData Register(string location, string port1_name)
+        private TViewRegistrationForm Connect()
         {
             var form = new TViewRegistrationForm();
             Reflect.Field<TextBox>(form, "ipAddressTextBox").Text = "127.0.0.1";
             Reflect.Field<TextBox>(form, "ipPortTextBox").Text = _port.ToString();
             Reflect.Click(form, "connectButton_Click");
+            return form;
+        }
+
+        private DeviceData Register(string location, string port1_name)
+        {
+            TViewRegistrationForm form = Connect();
             Assert.Equal("TV2N", Reflect.Field<Label>(form, "deviceTypeLabel").Text);
             Assert.Equal("127.0.0.1:" + _port, Reflect.Field<Label>(form, "addressLabel").Text);
             Assert.True(Reflect.Field<TextBox>(form, "port1SensorName").Enabled);
@@ -58,6 +64,16 @@ namespace TView.Tests
             Assert.Contains("IP 127.0.0.1:" + _port, Properties.Settings.Default.PortRangesToScan.Cast<string>());
             Reload();
             Assert.Equal("Cold room", DeviceDatabase.Instance.GetByDeviceName("Lab").Port1SensorName);
+        }
+
+        [Fact]
+        public void OkWaitsForALocationAfterConnect()
+        {
+            TViewRegistrationForm form = Connect();
+            Button ok = Reflect.Field<Button>(form, "okButton");
+            Assert.False(ok.Enabled);
+            Reflect.Field<TextBox>(form, "deviceName").Text = "Lab";
+            Assert.True(ok.Enabled);
         }
 
         [Fact]
