@@ -11,14 +11,14 @@ namespace TView
     {
         private const int CONNECT_TIMEOUT = 3000;
         private readonly string _host;
-        private readonly int _port;
+        private readonly string _port;
         private TcpClient _client;
 
         public TViewIPPortStream(DevicePort port) : base(port)
         {
             int colon = port.Address.LastIndexOf(':');
             _host = port.Address.Substring(0, colon);
-            _port = Convert.ToInt32(port.Address.Substring(colon + 1));
+            _port = port.Address.Substring(colon + 1);
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace TView
         {
             CloseSocket();
             TcpClient client = new TcpClient();
-            IAsyncResult connect = client.BeginConnect(_host, _port, null, null);
+            IAsyncResult connect = client.BeginConnect(_host, Convert.ToInt32(_port), null, null);
             if (!connect.AsyncWaitHandle.WaitOne(CONNECT_TIMEOUT))
             {
                 client.Close();

@@ -77,6 +77,14 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void APortWithALetterFailsWhereTheFormCatchesIt()
+        {
+            // as IPErrors makes the stream, then asks the device inside its try (whose box is modal)
+            TViewStream stream = TViewStreamFactory.GetTViewStream(new DeviceIPPort("127.0.0.1", "52O1"));
+            Assert.ThrowsAny<Exception>(() => DeviceComFactory.GetDeviceCom(stream));
+        }
+
+        [Fact]
         public void ManagerShowsActiveThenInactiveAndEditRenamesOnTheDevice()
         {
             DeviceData data = Register("Store", "");
