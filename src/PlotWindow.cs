@@ -242,7 +242,6 @@ namespace TView
                 if (deviceComboBox.Items.Count > 0)
                 {
                     deviceComboBox.SelectedIndex = index_to_select;
-                    _selectedDeviceDataID = index_to_select;
                 }
                 else _selectedDeviceDataID = -1;
             }
@@ -585,7 +584,7 @@ namespace TView
         {
             cd.CurveAdded += new ChartData.CurveAddedHandler(this.ChartCurveMod);
             cd.CurveRemoved += new ChartData.CurveRemovedHandler(this.ChartCurveMod);
-            _chart_data.Add(cd);
+            _chart_data.Insert(index, cd);
             TabPage tabPage = new TabPage();
             cd.AddToControlCollection(tabPage.Controls);
             tabPage.Location = new System.Drawing.Point(4, 22);
@@ -602,7 +601,7 @@ namespace TView
             // The tabs list must stay in the same order as _chart_data, because SetSize, renameTab
             // and the rename dialog index both by the same position.
             tabs.Insert(index, tabPage);
-            tabControl1.Controls.Add(tabPage);
+            tabControl1.TabPages.Insert(index, tabPage);
 
             // Selecting the new tab is what makes SelectedChart return it straight away, for
             // callers such as OpenChart.
@@ -1197,7 +1196,7 @@ namespace TView
             // Clamps the time picker against the bounds as well. This check uses the value read
             // before the date picker was adjusted.
             if (value.Date <= lower.Date && value.TimeOfDay < lower.TimeOfDay) UpdateDateTimePicker(time_picker, lower);
-            else if (value.Date >= lower.Date && value.TimeOfDay > upper.TimeOfDay) UpdateDateTimePicker(time_picker, upper);
+            else if (value.Date >= upper.Date && value.TimeOfDay > upper.TimeOfDay) UpdateDateTimePicker(time_picker, upper);
         }
 
         private void UpdateDateTimePickers()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -93,6 +94,18 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void TheDownloadsReplaceLoopTakesOffOnlyThatDevicesCurves()
+        {
+            ChartData chart = TwoCurveChart();
+            chart.AddCurve(new Curve("Shed Temperature", 4, 0, DeviceChannelType.DEVICE_CHANNEL_TYPE_TEMPERATURE));
+            // PlotWindow.downloadData's loop after the Yes to its box (a MessageBox.Show of its own)
+            List<Curve> curves = chart.GetCurves();
+            for (int i = 0; i < curves.Count; i++)
+                if (curves[i].DeviceDataID == 3) { chart.RemoveCurve(i); i--; }
+            Assert.Equal(new[] { "Shed Temperature" }, chart.GetCompleteCurveNames());
+        }
+
+        [Fact]
         public void SignedEncryptedChartFileReadsBackWithTheSamePointsAndFlags()
         {
             ChartData chart = TwoCurveChart();
@@ -167,7 +180,7 @@ namespace TView.Tests
         public void UnsignedFileReadsWithoutErrorsAndIsNotSigned()
         {
             ChartData chart = TwoCurveChart();
-            txv.write(chart, _file);
+            txv.write(chart, _file, null, null);
             Assert.Contains("point 2024-05-01T12:04:00.0000000 24.5", File.ReadAllLines(_file));
 
             ChartData read = new ChartData("Chart 2", 0, 0, 600, 400, true, LegendPos.BottomCenter, Color.Yellow);

@@ -195,6 +195,52 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void OpenChartPutsTheFileInANewTabNextToTheSelectedOne()
+        {
+            WriteChart("Freezers");
+            Start();
+            OnWindow(() =>
+            {
+                Reflect.Click(_window, "NewChartMenuItem_Click");
+                Field<TabControl>("tabControl1").SelectedIndex = 0;
+                Reflect.Call(_window, "OpenChart", _file);
+                Assert.Equal(new[] { "Chart 1", "Freezers", "Chart 2" }, TabTexts);
+                Assert.Equal(new[] { 0, 2, 0 }, Charts.Select(c => c.CurveCount));
+                return true;
+            });
+        }
+
+        [Fact]
+        public void SavingAChangedChartOnCloseWritesItEncryptedAndSigned()
+        {
+            Start();
+            OnWindow(() =>
+            {
+                // what Yes to "Save changes to ...?" of Chart_Close does (the box is modal)
+                txv.write(Charts[0], _file);
+                Reflect.Click(_window, "CloseChartMenuItem_Click");
+                Reflect.Call(_window, "OpenChart", _file);
+                Assert.Equal("Encrypted", Field<Label>("dataEncryptedText").Text.Trim());
+                Assert.Equal("Signature Verified", Field<Label>("dataSignedText").Text.Trim());
+                return true;
+            });
+        }
+
+        [Fact]
+        public void ADeviceWithoutALinkIsNotChosenAtTheStart()
+        {
+            DeviceDatabase.Instance.Add(new DeviceInfo { DeviceType = DeviceType.TV2N, SerialNumber = "SNPW7" }, new DeviceIPPort("127.0.0.1", "1")).Name = "Store";
+            Start();
+            OnWindow(() =>
+            {
+                Assert.Equal(-1, Field<ComboBox>("deviceComboBox").SelectedIndex);
+                Assert.False(Field<Button>("downloadButton").Enabled);
+                Assert.Equal(-1, Reflect.Call(_window, "GetSelectedDeviceDataID"));
+                return true;
+            });
+        }
+
+        [Fact]
         public void DownloadOfAllDataPutsACurvePerChannelOnTheChartAndTheButtonOffersAbortMeanwhile()
         {
             int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW1", Store = 5 }, "Lab", out StandInDevice device);
@@ -243,6 +289,24 @@ namespace TView.Tests
             // one sample each 5 s over the 5 minutes (the pickers keep whole seconds)
             Assert.All(curves, c => Assert.InRange(c.NumPoints, 59, 61));
             Assert.All(curves.SelectMany(c => c.GetPoints()), p => Assert.InRange(p.Time, start.AddSeconds(-1), last));
+        }
+
+        [Fact]
+        public void TheDevicesRangeKeepsACustomStartTimeWithinIt()
+        {
+            Start();
+            OnWindow(() =>
+            {
+                Field<RadioButton>("customRadioButton").Checked = true;
+                DateTimePicker date = Field<DateTimePicker>("start_date_picker"), time = Field<DateTimePicker>("start_time_picker");
+                DateTime start = new DateTime(2024, 12, 1, 6, 0, 0);
+                date.Value = start;
+                time.Value = start;
+                // the device's range, as the end of a download gives it: up to 10 Dec 02:00
+                Reflect.Call(_window, "LimitDateTimePickers", date, time, new DateTime(2024, 11, 20, 8, 0, 0), new DateTime(2024, 12, 10, 2, 0, 0));
+                Assert.Equal(start, date.Value.Date.Add(time.Value.TimeOfDay));
+                return true;
+            });
         }
 
         [Fact]
