@@ -100,12 +100,21 @@ namespace TView.Tests
             TViewDownloadActionList.Instance.Complete += complete;
             try
             {
-                OnWindow(() =>
+                // the comm lock, held over the click, keeps the download from ending before the button is read
+                while (!TViewCommLock.Instance.Lock()) Thread.Sleep(20);
+                try
                 {
-                    Reflect.Click(_window, "downloadButton_Click");
-                    Assert.Equal("Abort Download", Field<Button>("downloadButton").Text);
-                    return true;
-                });
+                    OnWindow(() =>
+                    {
+                        Reflect.Click(_window, "downloadButton_Click");
+                        Assert.Equal("Abort Download", Field<Button>("downloadButton").Text);
+                        return true;
+                    });
+                }
+                finally
+                {
+                    TViewCommLock.Instance.Release();
+                }
                 Assert.True(done.WaitOne(LinkedStandIns.WAIT));
             }
             finally
