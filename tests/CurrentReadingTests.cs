@@ -22,21 +22,29 @@ namespace TView.Tests
             _stand_ins.Dispose();
         }
 
-        [Fact]
-        public void PanelShowsEachSensorsValueInTheColourOfItsAlarmAndGoesWithItsXButton()
+        /// <summary>
+        /// Shows the window on the test's UI thread, as the main window's menu shows it, with a panel
+        /// of the device's first port.
+        /// </summary>
+        private object ShowPanel(int id, out CurrentReadingWindow window)
         {
-            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNCR1", Period = 30, Store = 5 }, "Lab", out StandInDevice device);
-            // the window runs on the test's UI thread, shown as the main window's menu shows it
-            T OnWindow<T>(Func<T> f) => _stand_ins.OnUi(f);
-            CurrentReadingWindow window = OnWindow(() =>
+            var ports = new PortCollection();
+            ports.Add(new PortConfigurationElement(0));
+            window = _stand_ins.OnUi(() =>
             {
                 CurrentReadingWindow.Instance.Visible = true;
                 return CurrentReadingWindow.Instance;
             });
+            CurrentReadingWindow shown = window;
+            return _stand_ins.OnUi(() => { shown.AddChart(id, ports); return Reflect.Field<IList>(shown, "chart_panels")[0]; });
+        }
 
-            var ports = new PortCollection();
-            ports.Add(new PortConfigurationElement(0));
-            object panel = OnWindow(() => { window.AddChart(id, ports); return Reflect.Field<IList>(window, "chart_panels")[0]; });
+        [Fact]
+        public void PanelShowsEachSensorsValueInTheColourOfItsAlarmAndGoesWithItsXButton()
+        {
+            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNCR1", Period = 30, Store = 5 }, "Lab", out StandInDevice device);
+            T OnWindow<T>(Func<T> f) => _stand_ins.OnUi(f);
+            object panel = ShowPanel(id, out CurrentReadingWindow window);
             var thread = Reflect.Field<CurrentReadingThread>(panel, "thread");
             List<Label> Labels() => Reflect.Field<List<List<Label>>>(panel, "readingLabels")[0];
 
@@ -70,14 +78,7 @@ namespace TView.Tests
         {
             int id = _stand_ins.Linked(new StandInOptions { Serial = "SNCR3" }, "Loft", out StandInDevice device);
             T OnWindow<T>(Func<T> f) => _stand_ins.OnUi(f);
-            CurrentReadingWindow window = OnWindow(() =>
-            {
-                CurrentReadingWindow.Instance.Visible = true;
-                return CurrentReadingWindow.Instance;
-            });
-            var ports = new PortCollection();
-            ports.Add(new PortConfigurationElement(0));
-            object panel = OnWindow(() => { window.AddChart(id, ports); return Reflect.Field<IList>(window, "chart_panels")[0]; });
+            object panel = ShowPanel(id, out CurrentReadingWindow window);
             string Texts() => OnWindow(() => string.Join("|", Reflect.Field<List<List<Label>>>(panel, "readingLabels")[0].Select(l => l.Text)));
 
             LinkedStandIns.WaitFor(() => Texts().EndsWith("%"));
