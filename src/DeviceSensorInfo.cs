@@ -13,7 +13,9 @@ namespace TView
         public int SamplePeriod { get; set; }
         public int StorePeriod { get; set; }
         public DateTime LastTime { get; set; }
-        public DateTime StartTime { get; set; }
+        // An empty port has no samples: its start is later than any other, so it never widens a
+        // device's range.
+        public DateTime StartTime { get; set; } = DateTime.MaxValue;
         public DateTime Calibrated { get; set; }
         public string SensorName { get; set; } = "";
         public List<DeviceSensorChannelInfo> Channels { get; } = new List<DeviceSensorChannelInfo>();
