@@ -107,6 +107,7 @@ namespace TView
         {
             TViewRegistrationForm tvrf = new TViewRegistrationForm();
             tvrf.ShowDialog();
+            tvrf.Dispose();
             UpdateDeviceGrid();
         }
 
@@ -120,6 +121,7 @@ namespace TView
             {
                 DeviceManagerWindow tvdmw = new DeviceManagerWindow(this.deviceDataList[index]);
                 tvdmw.ShowDialog();
+                tvdmw.Dispose();
                 UpdateDeviceGrid();
             }
             else
