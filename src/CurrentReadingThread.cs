@@ -241,7 +241,9 @@ namespace TView
             _last_sample.Clear();
             _filename = filename;
             if (!File.Exists(filename)) return;
-            List<string> errors = txv.read(Chart, filename, user, pass);
+            List<string> errors;
+            try { errors = txv.read(Chart, filename, user, pass); }
+            catch (FormatException e) { errors = new List<string> { e.Message }; }
             foreach (string error in errors) Debug.log("Backup " + filename + ": " + error);
             foreach (Curve curve in Chart.GetCurves())
             {

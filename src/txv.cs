@@ -115,7 +115,7 @@ namespace TView
         /// IsFileSigned and IsSignatureValid from the file; the chart takes the filename once the
         /// content could be read. What is wrong with the file (a changed file, a wrong user name
         /// or password, a line that cannot be read) comes back as errors; a file that cannot be
-        /// opened throws.
+        /// opened, or that is no chart file, throws.
         /// </summary>
         public static List<string> read(ChartData chart, string filename, string user, string pass)
         {
@@ -126,10 +126,7 @@ namespace TView
             chart.IsFileSigned = false;
             chart.IsSignatureValid = false;
             if (lines[0] != FORMAT_LINE)
-            {
-                errors.Add("This is not a chart file, or not one of a version this program reads.");
-                return errors;
-            }
+                throw new FormatException("This is not a chart file, or not one of a version this program reads.");
 
             Dictionary<string, string> header = new Dictionary<string, string>();
             int index = 1;

@@ -168,7 +168,8 @@ namespace TView.Tests
                         if (!File.Exists(file) || txv.read(chart, file, "ann", "pw").Count > 0) return -1;
                         return chart.GetCurves()[0].NumPoints;
                     }
-                    catch (IOException)
+                    // a file read while it is written can be empty, which is no chart file
+                    catch (Exception e) when (e is IOException || e is FormatException)
                     {
                         return -1;
                     }
