@@ -220,6 +220,32 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void AFileThatIsNoChartShowsTheOpenBoxAndLeavesTheTabsAsTheyWere()
+        {
+            File.WriteAllText(_file, "date,temperature\n");
+            Start();
+            string caption = OnWindow(() =>
+            {
+                // the box is modal: a timer of the same loop reads its caption and closes it
+                string shown = null;
+                var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                timer.Tick += (sender, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
+                    if (box == null) return;
+                    shown = box.Text;
+                    timer.Stop();
+                    box.Close();
+                };
+                timer.Start();
+                Reflect.Call(_window, "OpenChart", _file);
+                Assert.Equal(new[] { "Chart 1" }, TabTexts);
+                return shown;
+            });
+            Assert.Equal("Unable to open " + _file, caption);
+        }
+
+        [Fact]
         public void SavingAChangedChartOnCloseWritesItEncryptedAndSigned()
         {
             Start();
@@ -298,6 +324,20 @@ namespace TView.Tests
             // one sample each 5 s over the 5 minutes (the pickers keep whole seconds)
             Assert.All(curves, c => Assert.InRange(c.NumPoints, 59, 61));
             Assert.All(curves.SelectMany(c => c.GetPoints()), p => Assert.InRange(p.Time, start.AddSeconds(-1), last));
+        }
+
+        [Fact]
+        public void EmptyPortsDoNotWidenTheDevicesRangeSoCustomAsShownBringsItsPoints()
+        {
+            _stand_ins.Linked(new StandInOptions { Serial = "SNPW3", Store = 5 }, "Attic", out StandInDevice device);
+            Start();
+            // ports 3 and 4 of the stand-in are empty
+            LinkedStandIns.WaitFor(() => OnWindow(() => Field<ComboBox>("portComboBox").Items.Count == 5));
+            Assert.InRange(OnWindow(() => Field<DateTimePicker>("start_date_picker").Value), DateTime.Now.AddDays(-1), DateTime.Now);
+            OnWindow(() => Field<RadioButton>("customRadioButton").Checked = true);
+            List<Curve> curves = Download();
+            Assert.Equal(4, curves.Count);
+            Assert.All(curves, c => Assert.True(c.NumPoints > 100));
         }
 
         [Fact]
