@@ -132,6 +132,8 @@ namespace TView
 
         void SetDebugFormVisible(bool value)
         {
+            // No form is made once shutdown has begun.
+            if (DebugForm == null) return;
             // The form belongs to its own thread. Calls from any other thread are posted to it
             // asynchronously, so the change may not have happened yet when this returns.
             if (DebugForm.InvokeRequired)
@@ -155,7 +157,7 @@ namespace TView
         {
             get
             {
-                return DebugForm.FormVisible;
+                return DebugForm != null && DebugForm.FormVisible;
             }
             set
             {
@@ -467,7 +469,8 @@ namespace TView
 
         public void Remove(string name)
         {
-            BaseRemove(name);
+            // the keys are the device IDs, so the text is read as one
+            BaseRemove(int.Parse(name));
         }
 
         public void Clear()
@@ -983,6 +986,7 @@ namespace TView
             int nextID = 1;
             string dbname = "DeviceDatabase";
             DeviceDatabaseConfigurationSection device_database_config = null;
+            bool copied = false;
             string config_filename = GetRoamingConfigFilename();
             try
             {
@@ -1010,16 +1014,17 @@ namespace TView
                         {
                             Version thisVersion, prevVersion;
                             string oldConfigFilename = GetPreviousRoamingConfigFilename(fileMap.ExeConfigFilename, out thisVersion, out prevVersion);
-                            if (oldConfigFilename != null)
+                            if (oldConfigFilename != null && !copied)
                             {
                                 // ok, we have a primary version.  Let's save it to a place that the current version will also
                                 // be saved to if it changes....  That way, if we update again, we can repeat this process the next time
                                 // time...
                                 string newConfigFilename = Path.GetDirectoryName(fileMap.ExeConfigFilename);
                                 if (!Directory.Exists(newConfigFilename)) Directory.CreateDirectory(newConfigFilename);
-                                // Throws if the target file already exists, and the catch below
-                                // then falls back to an empty section.
-                                File.Copy(oldConfigFilename, fileMap.ExeConfigFilename);
+                                // Over the file that the save above has just made; once only,
+                                // should the old file lack the section too.
+                                File.Copy(oldConfigFilename, fileMap.ExeConfigFilename, true);
+                                copied = true;
 
                                 // NOTE: For some reason the v1 version is grossly broken - handling assembly changes differently than
                                 //       later versions.  This may actually be due to a 'bug' in a later version of .NET...  The fix is to

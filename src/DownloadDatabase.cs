@@ -178,14 +178,14 @@ namespace TView
         }
 
         /// <summary>
-        /// The ID is taken from _count before the lock and _count is only bumped at the end. The
-        /// returned value equals ds.ID. If building the reader throws, a null placeholder keeps
-        /// Threads aligned with Schedules and the schedule is still kept and saved.
+        /// The ID is taken from _count and _count is bumped under the mutex, so two adds never get
+        /// the same ID. The returned value equals ds.ID. If building the reader throws, a null
+        /// placeholder keeps Threads aligned with Schedules and the schedule is still kept and saved.
         /// </summary>
         public int Add(DownloadSchedule ds)
         {
-            ds.ID = _count;
             _schedule_mutex.WaitOne();
+            ds.ID = _count++;
             Schedules.Add(ds);
             try
             {
@@ -201,7 +201,7 @@ namespace TView
             // Raised after saving, outside the mutex, so handlers can call back into the database.
             if (ScheduleAdded != null)
                 ScheduleAdded(this, ds.ID);
-            return _count++;
+            return ds.ID;
         }
 
         /// <summary>
@@ -263,7 +263,8 @@ namespace TView
                 if (Schedules[i].ID == ds.ID)
                 {
                     found = true;
-                    Threads[i].SetupSchedule(ds);
+                    if (Threads[i] != null)
+                        Threads[i].SetupSchedule(ds);
                     break;
                 }
             _schedule_mutex.ReleaseMutex();
@@ -560,6 +561,7 @@ namespace TView
             DownloadDatabaseConfigurationSection config = null;
             ExeConfigurationFileMap mapping;
             Configuration configuration;
+            bool copied = false;
 
             string fileFullName = GetRoamingConfigFilename();
             try
@@ -592,15 +594,18 @@ namespace TView
                             // A missing section means this version has no settings yet, so the
                             // file from the newest earlier version is tried.
                             string prevFileFullName = GetPreviousRoamingConfigFilename(fileFullName, out thisVersion, out prevVersion);
-                            if (prevFileFullName != null)
+                            if (prevFileFullName != null && !copied)
                             {
                                 string dn = System.IO.Path.GetDirectoryName(fileFullName);
                                 if (!Directory.Exists(dn))
                                     Directory.CreateDirectory(dn);
 
                                 // The current roaming user.config file doesn't contain any configuration
-                                // Try the config from the last version
-                                File.Copy(prevFileFullName, fileFullName);
+                                // Try the config from the last version, over the file that
+                                // the save above has just made; once only, should it lack the
+                                // section too.
+                                File.Copy(prevFileFullName, fileFullName, true);
+                                copied = true;
                                 // Files from the listed earlier version store the section type
                                 // with a full assembly name. It is rewritten to the short form
                                 // used below so that GetSection can load it.
@@ -712,8 +717,8 @@ namespace TView
                     // Be sure that the type is inheirited from System.Configuration.ConfigurationSection.
                     config.SectionInformation.Type = "TView.DownloadDatabaseConfigurationSection, TViewIP";
 
-                    // The mutex is taken only when building a new section. Callers must not hold
-                    // the mutex when they call this.
+                    // The mutex is taken while the schedules are copied into the section. Callers
+                    // must not hold the mutex when they call this.
                     _schedule_mutex.WaitOne();
                     for (int i = 0; i < Schedules.Count; i++)
                         config.DownloadDatabaseElement.Add(Schedules[i]);
@@ -725,8 +730,10 @@ namespace TView
                     // The stored list is replaced in full rather than merged, so removed schedules
                     // disappear from the file.
                     config.DownloadDatabaseElement.Clear();
+                    _schedule_mutex.WaitOne();
                     for (int i = 0; i < Schedules.Count; i++)
                         config.DownloadDatabaseElement.Add(Schedules[i]);
+                    _schedule_mutex.ReleaseMutex();
                 }
                 // Full, because Mono's Modified leaves out what was loaded with its default
                 // value, and so the port 0 entry of a loaded schedule.

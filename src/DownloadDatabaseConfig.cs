@@ -95,7 +95,8 @@ namespace TView
 
         public void Remove( string name )
         {
-	        BaseRemove(name);
+	        // the keys are the port numbers, so the text is read as one
+	        BaseRemove(int.Parse(name));
         }
 
         public void Clear()

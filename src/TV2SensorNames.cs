@@ -11,19 +11,17 @@ namespace TView
         private Dictionary<String, Dictionary<String, String>> deviceSensorNames;
 
         private static TV2SensorNames instance;
+        private static readonly Object thisLock = new Object();
 
         private TV2SensorNames()
         {
             deviceSensorNames = new Dictionary<string, Dictionary<string, string>>();
         }
 
-        public TV2SensorNames Instance
+        public static TV2SensorNames Instance
         {
             get
             {
-
-                Object thisLock = new Object();
-
                 lock (thisLock)
                 {
                     if (instance == null)
@@ -42,7 +40,6 @@ namespace TView
         public void updateNames(String device, String port, String name)
         {
             Dictionary<String, String> devs;
-            Object thisLock = new Object();
 
             lock (thisLock)
             {

@@ -43,6 +43,28 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void SensorNamesAreKeptOncePerDeviceAndPort()
+        {
+            TV2SensorNames.Instance.updateNames("SN1001", "1", "Fridge");
+            TV2SensorNames.Instance.updateNames("SN1001", "1", "Freezer");
+            Assert.Equal("Freezer", TV2SensorNames.Instance.getDeviceName("SN1001", "1"));
+            Assert.Null(TV2SensorNames.Instance.getDeviceName("SN1001", "2"));
+        }
+
+        [Fact]
+        public void PortsAndDevicesAreRemovedByTheirNumberAsText()
+        {
+            var ports = new PortCollection();
+            ports.Add(new PortConfigurationElement(2));
+            ports.Remove("2");
+            Assert.Empty(ports);
+            var devices = new DeviceDataElementCollection();
+            devices.Add(new DeviceData { ID = 7 });
+            devices.Remove("7");
+            Assert.Empty(devices);
+        }
+
+        [Fact]
         public void CommLockIsTakenOnlyOnceUntilReleased()
         {
             var commLock = TViewCommLock.Instance;

@@ -221,6 +221,10 @@ namespace TView.Tests
             DownloadSchedule changed = database.Get(b);
             changed.FilenameBase = Path.Combine(_dir, "c");
             changed.Ports = other.Ports;
+            // a schedule whose reader could not be built is kept without one, and still takes changes
+            List<CurrentReadingThread> readers = Reflect.Field<List<CurrentReadingThread>>(database, "Threads");
+            readers[0].AbortDownloading();
+            readers[0] = null;
             database.Modify(changed);
             Reload();
             DownloadSchedule stored = DownloadDatabase.Instance.Get(b);
@@ -259,6 +263,25 @@ namespace TView.Tests
             Assert.Single(messages);
             Assert.Contains("<configuration><DownloadDatabase>", File.ReadAllText(filename + ".bak"));
             File.Delete(filename + ".bak");
+        }
+
+        [Fact]
+        public void TheFirstStartOfANewVersionTakesThePreviousVersionsSchedules()
+        {
+            int id = DownloadDatabase.Instance.Add(Schedule(NamedDevice("Lab", "S1"), "a", 0));
+            string filename = (string)typeof(DownloadDatabase).GetMethod("GetRoamingConfigFilename", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            string previous = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(filename)), "0.0.0.1");
+            Directory.CreateDirectory(previous);
+            try
+            {
+                File.Move(filename, Path.Combine(previous, Path.GetFileName(filename)));
+                Reload();
+                Assert.Equal(new[] { id }, Ids());
+            }
+            finally
+            {
+                Directory.Delete(previous, true);
+            }
         }
 
         [Fact]
