@@ -643,7 +643,7 @@ namespace TView
             {
                 if (alarm.IsEnded)
                 {
-                    if (alarm.End < download_alarm.EarliestEnd && alarm.End > download_alarm.LatestEnd)
+                    if (alarm.End < download_alarm.EarliestEnd || alarm.End > download_alarm.LatestEnd)
                         return false;
                 }
                 else
@@ -1040,12 +1040,12 @@ namespace TView
             }
             else
             {
-                // As with alarms, an end record closes the newest open test; an unknown start is
-                // accepted, and a test on any port can be closed because Port is not compared.
+                // As with alarms, an end record closes the newest open test on its port; an
+                // unknown start is accepted.
                 for (Int32 i = _test.Count() - 1; i >= 0; i--)
                 {
                     Test tt = _test[i];
-                    if (!tt.IsEnded &&
+                    if (tt.Port == port && !tt.IsEnded &&
                         (!tt.StartKnown || (tt.EarliestStart <= earliest && tt.LatestStart <= latest)))
                     {
                         tt.IsEnded = true;

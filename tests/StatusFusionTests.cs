@@ -26,6 +26,11 @@ namespace TView.Tests
             {
                 AddDownloadAlarm(T0.AddMinutes(from_minute), T0.AddMinutes(to_minute), port, 0, AlarmLimit.HIGH, is_start);
             }
+
+            public void Tested(int port, double from_minute, double to_minute, bool is_start)
+            {
+                AddDownloadTest(T0.AddMinutes(from_minute), T0.AddMinutes(to_minute), port, is_start);
+            }
         }
 
         [Fact]
@@ -43,6 +48,32 @@ namespace TView.Tests
             // one the live readings never saw stands on its own
             fusion.Logged(1, 5, 6, true);
             Assert.Equal(2, fusion.GetEvents(Alarms).Count);
+        }
+
+        [Fact]
+        public void ADownloadAlarmThatEndedAtAnotherTimeThanTheLiveAlarmStandsOnItsOwn()
+        {
+            var fusion = new Fusion();
+            fusion.Reading(0, AlarmLimit.NEITHER);
+            fusion.Reading(1, AlarmLimit.HIGH);
+            fusion.Reading(3, AlarmLimit.NEITHER);
+            fusion.Reading(10, AlarmLimit.NEITHER);
+            fusion.Logged(0, 0, 1.5, true);
+            fusion.Logged(0, 5, 6, false);
+            Assert.Equal(2, fusion.GetEvents(Alarms).Count);
+        }
+
+        [Fact]
+        public void ATestsEndClosesTheTestOnItsOwnPort()
+        {
+            var fusion = new Fusion();
+            fusion.Tested(0, 0, 1, true);
+            fusion.Tested(1, 2, 3, true);
+            fusion.Tested(0, 5, 6, false);
+            List<StatusFusion.CommonEvent> tests = fusion.GetEvents(new List<StatusFusion.EventType> { StatusFusion.EventType.TEST });
+            Assert.Equal(2, tests.Count);
+            Assert.True(tests.Single(t => t.EventString().StartsWith("Test on sensor 1,")).IsEnded);
+            Assert.False(tests.Single(t => t.EventString().StartsWith("Test on sensor 2,")).IsEnded);
         }
 
         [Fact]
