@@ -72,9 +72,8 @@ namespace TView
 			if (domain.Length > 2 && domain[0] == '[' && domain[domain.Length - 1] == ']')
 			{
 			    string server = domain.Substring(1,domain.Length-2);
-			    SmtpClient client = new SmtpClient(server, EmailSender.SmtpPort);
-			    client.Send(ReplyToAddress, sendto, Subject, body);
-			    client.Dispose();
+			    using (SmtpClient client = new SmtpClient(server, EmailSender.SmtpPort))
+			        client.Send(ReplyToAddress, sendto, Subject, body);
 			    email_sent = true;
 			}
                     }
@@ -194,9 +193,8 @@ namespace TView
 		    if (domain.Length > 2 && domain[0] == '[' && domain[domain.Length - 1] == ']')
 		    {
 			string server = domain.Substring(1,domain.Length-2);
-			SmtpClient client = new SmtpClient(server, EmailSender.SmtpPort);
-			client.Send(ReplyToAddress, address, Subject, body);
-			client.Dispose();
+			using (SmtpClient client = new SmtpClient(server, EmailSender.SmtpPort))
+			    client.Send(ReplyToAddress, address, Subject, body);
 			email_sent = true;
 		    }
                 }
@@ -312,9 +310,12 @@ namespace TView
             //Bypass certificates with RemoteCertificateNameMismatch when run on an intranet.
             else if ((sslPolicyErrors & System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch) == System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch) 
             {
-                // Assumes the sender is an HttpWebRequest; any other sender type throws an
-                // InvalidCastException here.
-                Zone zone = Zone.CreateFromUrl(((HttpWebRequest)sender).RequestUri.ToString());
+                // Only a web request has an address to place in a zone; the mail client's
+                // connection is refused.
+                HttpWebRequest request = sender as HttpWebRequest;
+                if (request == null)
+                    return false;
+                Zone zone = Zone.CreateFromUrl(request.RequestUri.ToString());
                 if (zone.SecurityZone == System.Security.SecurityZone.Intranet || zone.SecurityZone == System.Security.SecurityZone.MyComputer)
                 {
                     return true;

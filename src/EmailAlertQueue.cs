@@ -224,17 +224,22 @@ namespace TView
 
 	public	static	void	Abort()
 	{
-		// Clears pending alerts and aborts the sender while holding the lock, and waits up to 3000
-		// ms for it to stop.
+		// Aborts the sender and waits up to 3000 ms for it to stop outside the lock, which its
+		// handler takes to queue the message back; then clears the pending alerts, that one too.
+		Thread sender;
+		lock (Instance.sync)
+		{
+			sender = Instance.thread;
+		}
+	 	if (sender != null)
+	 	{
+			sender.Abort();
+			sender.Join(3000);
+	 	}
 		lock (Instance.sync)
 		{
 			Instance.messages.Clear();
-		 	if (Instance.thread != null)
-		 	{
-				Instance.thread.Abort();
-				Instance.thread.Join(3000);
-				Instance.thread	= null;
-		 	}
+			Instance.thread	= null;
 		}
 	}
 

@@ -82,6 +82,14 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void ARelaysCertificateOfAnotherNameIsRefusedNotMistakenForAWebRequest()
+        {
+            using (var client = new System.Net.Mail.SmtpClient("127.0.0.1", _smtp.Port))
+                Assert.False((bool)Reflect.Call(RelaySettings(_smtp.Port), "MyCertValidationCb", client, null, null,
+                    System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch));
+        }
+
+        [Fact]
         public void AlertToAPortWhereNothingListensEndsFailedAfterTheRetries()
         {
             TcpListener unused = new TcpListener(IPAddress.Loopback, 0);
