@@ -14,7 +14,7 @@ namespace TView
 
         public override string ToString()
         {
-            return Time.ToString() + ": Last Review";
+            return Time.ToString() + ": AC Power Off";
         }
     }
 }

@@ -5,7 +5,7 @@ namespace TView
 {
     public class TViewDoorClosed : TViewAsynchronousEvent
     {
-        public static readonly Int16 Alarm = -32758;
+        public static readonly Int16 Alarm = -32757;
         
         public TViewDoorClosed(System.DateTime time) : base(time) { }
 
