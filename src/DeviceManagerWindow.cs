@@ -126,45 +126,51 @@ namespace TView
                 throw new System.Exception();
             }
 
-            port = DevicePortFactory.GetDevicePort(device_data.DevicePort.Connection, device_data.DevicePort.Address);
-            stream = TViewStreamFactory.GetTViewStream(port);
-            deviceCom = DeviceComFactory.GetDeviceCom(stream);
-
-            DeviceInfo info = deviceCom.DeviceInfo;
-            serialNumberLabel.Text = _device_data.SerialNumber;
-            deviceTypeLabel.Text = _device_data.Type.ToString();
-            lastDevicePortLabel.Text = _device_data.DevicePort.Address;
-            deviceInfoLabel.Text = device_data.FirmwareVersion;
-            alertEmail.Text = device_data.AlertEmailAddress;
-            oldAlertEmail = device_data.AlertEmailAddress;
-
-            deviceNameTextBox.Text = _device_data.Name;
-            if (!isNewFirmware(_device_data.FirmwareVersion))
+            try
             {
-                sensorNameHeader.Text = "Sensor naming not available with installed firmware.";
-            }
-            else
-            {
-                sensorNameHeader.Text = "Sensor Names: ";
-                serialNumber = new string[4];
-                DeviceSensorInfoList downloadLocations = deviceCom.DownloadSensorInfo();
-                for (int i = 0; i < 4; i++)
+                port = DevicePortFactory.GetDevicePort(device_data.DevicePort.Connection, device_data.DevicePort.Address);
+                stream = TViewStreamFactory.GetTViewStream(port);
+                deviceCom = DeviceComFactory.GetDeviceCom(stream);
+
+                DeviceInfo info = deviceCom.DeviceInfo;
+                serialNumberLabel.Text = _device_data.SerialNumber;
+                deviceTypeLabel.Text = _device_data.Type.ToString();
+                lastDevicePortLabel.Text = _device_data.DevicePort.Address;
+                deviceInfoLabel.Text = device_data.FirmwareVersion;
+                alertEmail.Text = device_data.AlertEmailAddress;
+                oldAlertEmail = device_data.AlertEmailAddress;
+
+                deviceNameTextBox.Text = _device_data.Name;
+                if (!isNewFirmware(_device_data.FirmwareVersion))
                 {
-                    // Only ports that report a sensor get a visible, enabled row and a recorded
-                    // old name. Unconnected ports keep a null old name, so okButton_Click skips
-                    // them.
-                    sensorStaticLabel[i].Visible = downloadLocations[i].IsSensorConnected;
-                    sensorNameTextBox[i].Enabled = downloadLocations[i].IsSensorConnected;
-                    sensorNameTextBox[i].Visible = downloadLocations[i].IsSensorConnected;
-                    if (downloadLocations[i].IsSensorConnected)
+                    sensorNameHeader.Text = "Sensor naming not available with installed firmware.";
+                }
+                else
+                {
+                    sensorNameHeader.Text = "Sensor Names: ";
+                    serialNumber = new string[4];
+                    DeviceSensorInfoList downloadLocations = deviceCom.DownloadSensorInfo();
+                    for (int i = 0; i < 4; i++)
                     {
-                        oldSensorName[i] = downloadLocations[i].SensorName;
-                        sensorNameTextBox[i].Text = downloadLocations[i].SensorName;
-                        serialNumber[i] = downloadLocations[i].SerialNumber;
+                        // Only ports that report a sensor get a visible, enabled row and a recorded
+                        // old name. Unconnected ports keep a null old name, so okButton_Click skips
+                        // them.
+                        sensorStaticLabel[i].Visible = downloadLocations[i].IsSensorConnected;
+                        sensorNameTextBox[i].Enabled = downloadLocations[i].IsSensorConnected;
+                        sensorNameTextBox[i].Visible = downloadLocations[i].IsSensorConnected;
+                        if (downloadLocations[i].IsSensorConnected)
+                        {
+                            oldSensorName[i] = downloadLocations[i].SensorName;
+                            sensorNameTextBox[i].Text = downloadLocations[i].SensorName;
+                            serialNumber[i] = downloadLocations[i].SerialNumber;
+                        }
                     }
                 }
             }
-            TViewCommLock.Instance.Release();
+            finally
+            {
+                TViewCommLock.Instance.Release();
+            }
         }
 
         /// <summary>
@@ -205,17 +211,29 @@ namespace TView
 
         private void okButton_Click(object sender, EventArgs e)
         {
-            for (int i = 0; i < deviceCom.DeviceInfo.NumPorts; i++)
+            // The device writes take the shared comm lock, as the constructor's reads do.
+            while (!TViewCommLock.Instance.Lock())
             {
-                // check if we didn't query sensor names from device.
-                if (oldSensorName[i] == null)
-                    continue;
-
-                if (oldSensorName[i].Equals(sensorNameTextBox[i].Text) == false)
+                System.Threading.Thread.Sleep(1000);
+            }
+            try
+            {
+                for (int i = 0; i < deviceCom.DeviceInfo.NumPorts; i++)
                 {
-                    // update the sensor names on the device.
-                    deviceCom.UpdateSensorInfo((i + 1).ToString().ToCharArray()[0], sensorNameTextBox[i].Text);
+                    // check if we didn't query sensor names from device.
+                    if (oldSensorName[i] == null)
+                        continue;
+
+                    if (oldSensorName[i].Equals(sensorNameTextBox[i].Text) == false)
+                    {
+                        // update the sensor names on the device.
+                        deviceCom.UpdateSensorInfo((i + 1).ToString().ToCharArray()[0], sensorNameTextBox[i].Text);
+                    }
                 }
+            }
+            finally
+            {
+                TViewCommLock.Instance.Release();
             }
             // The local record is updated only after all device writes, so a write that throws
             // leaves it unchanged.

@@ -291,18 +291,28 @@ namespace TView
             // registration carries it.
             int i;
             // Sends a name to the device only for ports whose name was read at connect time and
-            // has since been edited. Ports with a null entry are skipped.
-            for (i = 0; i < deviceCom.DeviceInfo.NumPorts; i++)
+            // has since been edited. Ports with a null entry are skipped. The writes take the
+            // shared comm lock, as the reads at connect time do.
+            while (!TViewCommLock.Instance.Lock())
+                Thread.Sleep(1000);
+            try
             {
-                if (oldSensorName[i] == null)
-                    continue;
-                else if (!oldSensorName[i].Equals(sensorNameTextBox[i].Text))
+                for (i = 0; i < deviceCom.DeviceInfo.NumPorts; i++)
                 {
-                    // Port number as a single character, e.g. i = 0 gives '1' and i = 3 gives '4'.
-                    // Only the first digit is kept.
-                    char[] port = (i+1).ToString().ToCharArray();
-                    deviceCom.UpdateSensorInfo(port[0], sensorNameTextBox[i].Text);
+                    if (oldSensorName[i] == null)
+                        continue;
+                    else if (!oldSensorName[i].Equals(sensorNameTextBox[i].Text))
+                    {
+                        // Port number as a single character, e.g. i = 0 gives '1' and i = 3 gives '4'.
+                        // Only the first digit is kept.
+                        char[] port = (i+1).ToString().ToCharArray();
+                        deviceCom.UpdateSensorInfo(port[0], sensorNameTextBox[i].Text);
+                    }
                 }
+            }
+            finally
+            {
+                TViewCommLock.Instance.Release();
             }
 
             // register device with database
@@ -430,52 +440,58 @@ namespace TView
             while (!TViewCommLock.Instance.Lock())
                 Thread.Sleep(1000);
 
-            DeviceInfo deviceInfo = deviceCom.DeviceInfo;
-            deviceTypeLabel.Text = deviceInfo.DeviceType.ToString();
-            serialNumberLabel.Text = deviceInfo.SerialNumber;
-            addressLabel.Text = port.Address;
-            deviceInfoLabel.Text = deviceInfo.FirmwareVersion;
-            alertEmail.Text = deviceInfo.AlertEmailAddress;
-            deviceName.Text = "";
-
-            // The location starts empty, so its label is shown red until LocationTextChanged sees
-            // text.
-            deviceNameStaticLabel.ForeColor = Color.Red;
-            enableConnectPanel(false);
-            setVisibilityDeviceInfo(true);
-            // A fresh array on every connect. An entry stays null for a sensor that is not
-            // connected, or for every port when firmware is old. The OK handler uses null to skip
-            // sending a name for that port.
-            oldSensorName = new string[4];
-
-            if (isNewFirmware(deviceInfo.FirmwareVersion))
+            try
             {
-                sensorNameHeadingLabel.Text = "Sensor Names: ";
-                DeviceSensorInfoList list = deviceCom.DownloadSensorInfo();
-                // Reads exactly four entries, so the downloaded list must hold at least four.
-                // Index i maps to port i+1.
-                for (int i = 0; i < 4; i++)
+                DeviceInfo deviceInfo = deviceCom.DeviceInfo;
+                deviceTypeLabel.Text = deviceInfo.DeviceType.ToString();
+                serialNumberLabel.Text = deviceInfo.SerialNumber;
+                addressLabel.Text = port.Address;
+                deviceInfoLabel.Text = deviceInfo.FirmwareVersion;
+                alertEmail.Text = deviceInfo.AlertEmailAddress;
+                deviceName.Text = "";
+
+                // The location starts empty, so its label is shown red until LocationTextChanged sees
+                // text.
+                deviceNameStaticLabel.ForeColor = Color.Red;
+                enableConnectPanel(false);
+                setVisibilityDeviceInfo(true);
+                // A fresh array on every connect. An entry stays null for a sensor that is not
+                // connected, or for every port when firmware is old. The OK handler uses null to skip
+                // sending a name for that port.
+                oldSensorName = new string[4];
+
+                if (isNewFirmware(deviceInfo.FirmwareVersion))
                 {
-                    // Only connected sensors are shown and made editable. The others keep whatever
-                    // visibility they already had.
-                    if (list[i].IsSensorConnected)
+                    sensorNameHeadingLabel.Text = "Sensor Names: ";
+                    DeviceSensorInfoList list = deviceCom.DownloadSensorInfo();
+                    // Reads exactly four entries, so the downloaded list must hold at least four.
+                    // Index i maps to port i+1.
+                    for (int i = 0; i < 4; i++)
                     {
-                        sensorNameTextBox[i].Text = list[i].SensorName;
-                        oldSensorName[i] = list[i].SensorName;
-                        sensorStaticLabel[i].Visible = true;
-                        sensorNameTextBox[i].Visible = true;
-                        sensorNameTextBox[i].Enabled = true;
+                        // Only connected sensors are shown and made editable. The others keep whatever
+                        // visibility they already had.
+                        if (list[i].IsSensorConnected)
+                        {
+                            sensorNameTextBox[i].Text = list[i].SensorName;
+                            oldSensorName[i] = list[i].SensorName;
+                            sensorStaticLabel[i].Visible = true;
+                            sensorNameTextBox[i].Visible = true;
+                            sensorNameTextBox[i].Enabled = true;
+                        }
                     }
                 }
+                else
+                {
+                    // Old firmware hides all four sensor rows, and every oldSensorName entry stays
+                    // null.
+                    sensorNameHeadingLabel.Text = "Sensor naming not available with installed firmware.";
+                    setVisibilitySensorInfo(false);
+                }
             }
-            else
+            finally
             {
-                // Old firmware hides all four sensor rows, and every oldSensorName entry stays
-                // null.
-                sensorNameHeadingLabel.Text = "Sensor naming not available with installed firmware.";
-                setVisibilitySensorInfo(false);
+                TViewCommLock.Instance.Release();
             }
-            TViewCommLock.Instance.Release();
         }
 
         /// <summary>

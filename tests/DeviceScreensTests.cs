@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DeviceStandIn;
 using Xunit;
@@ -110,6 +112,64 @@ namespace TView.Tests
             _device.Stop();
             Reflect.Call(manager, "UpdateDeviceGrid");
             Assert.Equal("INACTIVE", grid.Rows[0].Cells[3].Value);
+        }
+
+        private static void AssertCommLockFree()
+        {
+            bool free = TViewCommLock.Instance.Lock();
+            TViewCommLock.Instance.Release();
+            Assert.True(free);
+        }
+
+        [Fact]
+        public void AConnectOrAnEditorThatFailsPartWayLeavesTheCommLockFree()
+        {
+            // the device says who it is, then fails to list its sensors
+            var replies = new Dictionary<char, string> { { 'I', ScriptedDevice.DeviceInfo("10.2.4", 4) } };
+            using (var device = new ScriptedDevice(replies))
+            {
+                var form = new TViewRegistrationForm();
+                Reflect.Field<TextBox>(form, "ipAddressTextBox").Text = "127.0.0.1";
+                Reflect.Field<TextBox>(form, "ipPortTextBox").Text = device.Port.ToString();
+                Assert.ThrowsAny<Exception>(() => Reflect.Click(form, "connectButton_Click"));
+                AssertCommLockFree();
+            }
+
+            DeviceData data = Register("Store", "");
+            _device.Stop();
+            Assert.ThrowsAny<Exception>(() => new DeviceManagerWindow(data));
+            AssertCommLockFree();
+        }
+
+        [Fact]
+        public void SensorNamesAreWrittenToTheDeviceOnlyUnderTheCommLock()
+        {
+            void WaitsForTheLock(Action ok, int port, string name)
+            {
+                Assert.True(TViewCommLock.Instance.Lock());
+                Task click;
+                try
+                {
+                    click = Task.Run(ok);
+                    Thread.Sleep(500);
+                    Assert.NotEqual(name, _device.GetSensorName(port));
+                }
+                finally
+                {
+                    TViewCommLock.Instance.Release();
+                }
+                Assert.True(click.Wait(LinkedStandIns.WAIT));
+                Assert.Equal(name, _device.GetSensorName(port));
+            }
+
+            TViewRegistrationForm form = Connect();
+            Reflect.Field<TextBox>(form, "deviceName").Text = "Store";
+            Reflect.Field<TextBox>(form, "port1SensorName").Text = "Cold room";
+            WaitsForTheLock(() => Reflect.Click(form, "okButton_Click"), 1, "Cold room");
+
+            var editor = new DeviceManagerWindow(DeviceDatabase.Instance.GetByDeviceName("Store"));
+            Reflect.Field<TextBox>(editor, "port2SensorName").Text = "Freezer";
+            WaitsForTheLock(() => Reflect.Click(editor, "okButton_Click"), 2, "Freezer");
         }
 
         [Fact]
