@@ -25,6 +25,9 @@ namespace TView
         private void TV2ManagerWindow_Load(object sender, EventArgs e)
         {
             deviceGrid.MultiSelect = false;
+            // The rows are the registered devices only: ADD registers one, so the grid offers no
+            // blank row of its own that EDIT or DELETE could pick.
+            deviceGrid.AllowUserToAddRows = false;
             // Four columns at width 120 take 480 pixels of the 523-pixel grid.
             deviceGrid.ColumnCount = 4;
             deviceGrid.Columns[0].Name = "Serial Number";
@@ -114,6 +117,7 @@ namespace TView
         private void editButton_Click(object sender, EventArgs e)
         {
             DataGridView device = deviceGrid;
+            if (deviceGrid.SelectedCells.Count == 0) return;
             int index = deviceGrid.SelectedCells[0].RowIndex;
 
             // Only devices that answered during the last refresh can be edited.
@@ -139,6 +143,7 @@ namespace TView
 
         private void deleteButton_Click(object sender, EventArgs e)
         {
+            if (deviceGrid.SelectedCells.Count == 0) return;
             int index = deviceGrid.SelectedCells[0].RowIndex;
 
             DialogResult result = MessageBox.Show("Are you sure you want to delete " + deviceDataList[index].Name + "?" + Environment.NewLine + "All auto download settings for this device will be lost!",

@@ -114,6 +114,15 @@ namespace TView.Tests
             Assert.Equal("INACTIVE", grid.Rows[0].Cells[3].Value);
         }
 
+        [Fact]
+        public void EditAndDeleteWithNoDeviceRegisteredDoNothing()
+        {
+            var manager = new TV2ManagerWindow();
+            Reflect.Click(manager, "TV2ManagerWindow_Load");
+            Reflect.Click(manager, "editButton_Click");
+            Reflect.Click(manager, "deleteButton_Click");
+        }
+
         private static void AssertCommLockFree()
         {
             bool free = TViewCommLock.Instance.Lock();
