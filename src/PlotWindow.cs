@@ -1229,8 +1229,9 @@ namespace TView
         private void UpdateDateTimePickers(DeviceSensorInfoList sensor_info)
         {
             DateTime start, last;
-            // With a single port chosen, that sensor's own range is used. When the list is empty
-            // and no port is chosen, this branch indexes sensor_info[-1].
+            // With a single port chosen, that sensor's own range is used. An empty list gives no
+            // range, and the pickers stay as they are.
+            if (sensor_info.Count() == 0) return;
             if (_selectedPort < 0 && sensor_info.Count() > 0)
             {
                 // Open a default view with the widest range available

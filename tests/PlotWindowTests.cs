@@ -341,6 +341,25 @@ namespace TView.Tests
         }
 
         [Fact]
+        public void ASensorListWithNoSensorsLeavesThePickersAsTheyWere()
+        {
+            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW8" }, "Cellar", out StandInDevice device);
+            Start();
+            LinkedStandIns.WaitFor(() => OnWindow(() => Field<ComboBox>("portComboBox").Items.Count == 5));
+            OnWindow(() =>
+            {
+                // what the end of the device's info download gives for a device that lists no sensors
+                var action = new TViewDownloadAction(id, null);
+                typeof(TViewDownloadAction).GetProperty("SensorInfoList").SetValue(action, new DeviceSensorInfoList());
+                DateTime start = Field<DateTimePicker>("start_date_picker").Value;
+                Reflect.Call(_window, "Instance_Complete", action);
+                Assert.Equal(new[] { "All Sensors" }, Field<ComboBox>("portComboBox").Items.Cast<string>());
+                Assert.Equal(start, Field<DateTimePicker>("start_date_picker").Value);
+                return true;
+            });
+        }
+
+        [Fact]
         public void TheDevicesRangeKeepsACustomStartTimeWithinIt()
         {
             Start();
