@@ -239,10 +239,11 @@ namespace TView
             // leaves it unchanged.
             _device_data.Name = deviceNameTextBox.Text;
             _device_data.AlertEmailAddress = alertEmail.Text;
-            _device_data.Port1SensorName = sensorNameTextBox[0].Text;
-            _device_data.Port2SensorName = sensorNameTextBox[1].Text;
-            _device_data.Port3SensorName = sensorNameTextBox[2].Text;
-            _device_data.Port4SensorName = sensorNameTextBox[3].Text;
+            // A port whose name was not read from the device keeps its stored name.
+            if (oldSensorName[0] != null) _device_data.Port1SensorName = sensorNameTextBox[0].Text;
+            if (oldSensorName[1] != null) _device_data.Port2SensorName = sensorNameTextBox[1].Text;
+            if (oldSensorName[2] != null) _device_data.Port3SensorName = sensorNameTextBox[2].Text;
+            if (oldSensorName[3] != null) _device_data.Port4SensorName = sensorNameTextBox[3].Text;
             _is_cancel = false;
             Close();
         }
@@ -263,6 +264,8 @@ namespace TView
             {
                 components.Dispose();
             }
+            // A closed editor no longer answers the database's removals.
+            if (disposing) DeviceDatabase.Instance.DeviceRemoved -= DeviceRemoved;
             base.Dispose(disposing);
         }
         private void InitializeComponent()
