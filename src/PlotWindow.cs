@@ -111,6 +111,8 @@ namespace TView
             }
             else
             {
+                // The font that a new one replaces is disposed.
+                Font old_font = statusButton.Font;
                 switch (new_status)
                 {
                     case DeviceStatusWindow.StatusAllEnum.OK:
@@ -129,6 +131,7 @@ namespace TView
                         statusButton.Font = new Font("Microsoft Sans Serif", 18, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
                         break;
                 }
+                if (statusButton.Font != old_font) old_font.Dispose();
             StatusUpdated();
             }
         }
@@ -996,11 +999,13 @@ namespace TView
                 if(chart.IsFileEncrypted)
                 {
                     lock_closed_picture_box.Visible = true;
+                    lock_open_picture_box.Visible = false;
                     dataEncryptedText.Text = "  Encrypted";
                 }
                 else
                 {
                     lock_open_picture_box.Visible = true;
+                    lock_closed_picture_box.Visible = false;
                     dataEncryptedText.Text = "Not Encrypted";
                 }
                 dataEncryptedText.Visible = true;
@@ -1963,8 +1968,11 @@ namespace TView
             // Tabs are owner-drawn so each header uses its page's background colour.
             brush = new SolidBrush(page.BackColor);
             g.FillRectangle(brush, e.Bounds);
+            brush.Dispose();
             brush = new SolidBrush(page.ForeColor);
             g.DrawString(tab_header, tabControl1.Font, brush, rect, format);
+            brush.Dispose();
+            format.Dispose();
         }
         
         /// <summary>
