@@ -221,7 +221,10 @@ namespace TView {
                 flowLayoutPanel.Invoke(d, cp);
             } else {
 
-                // remove chart panel from flow layout panel
+                // remove chart panel from flow layout panel; the old button and name label go
+                // with their font, as new ones are made below
+                if (cp.xButton != null) cp.xButton.Dispose();
+                if (cp.deviceLabel != null) { cp.deviceLabel.Font.Dispose(); cp.deviceLabel.Dispose(); }
                 cp.devicePanel.Controls.Clear();
 
                 // add remove button to device panel
@@ -434,7 +437,7 @@ namespace TView {
         private void cd_GraphContextMenu(ChartData sender, ContextMenuStrip menuStrip) {
             ToolStripItem[] items = menuStrip.Items.Find("set_default", true);
             for(int i = 0; i < items.Count(); ++i) {
-                menuStrip.Items.Remove(items[i]);
+                items[i].Owner.Items.Remove(items[i]);
             }
         }
 
@@ -479,10 +482,14 @@ namespace TView {
 
         /// <summary>
         /// The first device-info event only marks the panel initialized. Any later one means a
-        /// different device answered, and the user is warned. UpdateDevicePanel marshals itself to
-        /// the UI thread.
+        /// different device answered, and the user is warned. The reader thread's event is handled
+        /// on the UI thread, which owns the panel list and the labels.
         /// </summary>
         private void thread_DeviceInfoUpdateEvent(CurrentReadingThread sender) {
+            if (flowLayoutPanel.InvokeRequired) {
+                flowLayoutPanel.Invoke(new thread_CurrentUpdateEventDelegate(thread_DeviceInfoUpdateEvent), sender);
+                return;
+            }
             ChartPanel panel = FindChartPanel(sender);
 
             if (panel == null) return;
