@@ -42,7 +42,7 @@ namespace TView.Tests
                     Unhook(Temperature.Instance, "SettingChanged", "TemperatureSettingChanged");
                     Unhook(Pressure.Instance, "SettingChanged", "PressureSettingChanged");
                     Unhook(UserInfo.Instance, "Changed", "userInfoWindowClosed");
-                    // a device editor stays subscribed after it closes, and would close again
+                    // a device editor left open stays subscribed, and would close again
                     if (Field<DeviceManagerWindow>("dm") != null)
                         Unhook(DeviceDatabase.Instance, "DeviceRemoved", "DeviceRemoved", Field<DeviceManagerWindow>("dm"));
                     MessageQueue.SetReceiver(null);
