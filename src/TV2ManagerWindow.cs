@@ -123,7 +123,17 @@ namespace TView
             // Only devices that answered during the last refresh can be edited.
             if (this.deviceStatus[index].Equals("A"))
             {
-                DeviceManagerWindow tvdmw = new DeviceManagerWindow(this.deviceDataList[index]);
+                DeviceManagerWindow tvdmw;
+                try
+                {
+                    tvdmw = new DeviceManagerWindow(this.deviceDataList[index]);
+                }
+                catch (Exception)
+                {
+                    // The device stopped answering after the last refresh, which shows it so.
+                    UpdateDeviceGrid();
+                    return;
+                }
                 tvdmw.ShowDialog();
                 tvdmw.Dispose();
                 UpdateDeviceGrid();

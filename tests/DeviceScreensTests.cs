@@ -110,6 +110,9 @@ namespace TView.Tests
             Assert.Equal("Freezer", _device.GetSensorName(2));
 
             _device.Stop();
+            // EDIT of a device that went after the refresh refreshes the grid
+            Reflect.Click(manager, "editButton_Click");
+            Assert.Equal("INACTIVE", grid.Rows[0].Cells[3].Value);
             Reflect.Call(manager, "UpdateDeviceGrid");
             Assert.Equal("INACTIVE", grid.Rows[0].Cells[3].Value);
         }
