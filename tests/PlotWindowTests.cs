@@ -42,7 +42,7 @@ namespace TView.Tests
                     Unhook(Temperature.Instance, "SettingChanged", "TemperatureSettingChanged");
                     Unhook(Pressure.Instance, "SettingChanged", "PressureSettingChanged");
                     Unhook(UserInfo.Instance, "Changed", "userInfoWindowClosed");
-                    // a device editor stays subscribed after it closes, and would close again
+                    // a device editor left open stays subscribed, and would close again
                     if (Field<DeviceManagerWindow>("dm") != null)
                         Unhook(DeviceDatabase.Instance, "DeviceRemoved", "DeviceRemoved", Field<DeviceManagerWindow>("dm"));
                     MessageQueue.SetReceiver(null);
@@ -338,6 +338,25 @@ namespace TView.Tests
             List<Curve> curves = Download();
             Assert.Equal(4, curves.Count);
             Assert.All(curves, c => Assert.True(c.NumPoints > 100));
+        }
+
+        [Fact]
+        public void ASensorListWithNoSensorsLeavesThePickersAsTheyWere()
+        {
+            int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW8" }, "Cellar", out StandInDevice device);
+            Start();
+            LinkedStandIns.WaitFor(() => OnWindow(() => Field<ComboBox>("portComboBox").Items.Count == 5));
+            OnWindow(() =>
+            {
+                // what the end of the device's info download gives for a device that lists no sensors
+                var action = new TViewDownloadAction(id, null);
+                typeof(TViewDownloadAction).GetProperty("SensorInfoList").SetValue(action, new DeviceSensorInfoList());
+                DateTime start = Field<DateTimePicker>("start_date_picker").Value;
+                Reflect.Call(_window, "Instance_Complete", action);
+                Assert.Equal(new[] { "All Sensors" }, Field<ComboBox>("portComboBox").Items.Cast<string>());
+                Assert.Equal(start, Field<DateTimePicker>("start_date_picker").Value);
+                return true;
+            });
         }
 
         [Fact]
