@@ -17,7 +17,7 @@ namespace TView
             // A cached list is returned before any device traffic, so later calls skip both the
             // device info query and the socket open.
             if (cache.TryGetValue(typeof(DeviceSensorInfoList), out cache_dev_info))
-                return (DeviceSensorInfoList)cache_dev_info;
+                return cache_dev_info;
 
             // The device info download comes first, because NumPorts and FirmwareVersion from it
             // decide the reply layout and the array size.
@@ -319,7 +319,7 @@ namespace TView
                         // max code, min code and units after the type line.
                         for (int channel_num = 0; channel_num < num_chans; channel_num++)
                         {
-                            int channel_type = 0;
+                            int channel_index = 0;
                             // An entry is added for every channel up front, so that the 1-based
                             // channel number parsed below can index it.
                             sensor_info_list[port_num].Channels.Add(new DeviceSensorChannelInfo());
@@ -337,9 +337,9 @@ namespace TView
                                 int i;
                                 // Leading digits form the 1-based channel number, and the rest of
                                 // the token is the type letter. For example, "2H" gives
-                                // channel_type 2 and tchar "H", which later selects Channels[1] as
+                                // channel_index 2 and tchar "H", which later selects Channels[1] as
                                 // humidity. A token with no leading digits, or no trailing letter,
-                                // leaves channel_type at 0. The bits, code and units lines that
+                                // leaves channel_index at 0. The bits, code and units lines that
                                 // follow then write to Channels[0].
                                 for (i = 0; i < tstr.Length; i++)
                                 {
@@ -347,31 +347,31 @@ namespace TView
                                     {
                                         break;
                                     }
-                                    channel_type *= 10;
-                                    channel_type += Convert.ToInt32(tstr[i]) - Convert.ToInt32('0');
+                                    channel_index *= 10;
+                                    channel_index += Convert.ToInt32(tstr[i]) - Convert.ToInt32('0');
                                 }
 
                                 // get the channel char
                                 String tchar = tstr.Substring(i);
-                                if (tchar != null && tchar.CompareTo("") != 0 && channel_type > 0)
+                                if (tchar != null && tchar.CompareTo("") != 0 && channel_index > 0)
                                 {
                                     // Converts the reply's 1-based channel number to a list index.
                                     // The index must already exist in Channels. In this method,
                                     // one entry is added per channel before this point, so a
                                     // number larger than the channel count throws
                                     // ArgumentOutOfRangeException.
-                                    channel_type -= 1;
+                                    channel_index -= 1;
                                     if (tchar.CompareTo("T") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                         DeviceChannelType.DEVICE_CHANNEL_TYPE_TEMPERATURE;
                                     else if (tchar.CompareTo("H") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                         DeviceChannelType.DEVICE_CHANNEL_TYPE_HUMIDITY;
                                     else if (tchar.CompareTo("P") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                         DeviceChannelType.DEVICE_CHANNEL_TYPE_PRESSURE;
                                     else
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                         DeviceChannelType.DEVICE_CHANNEL_TYPE_UNKNOWN;
 
                                     error_string = "";
@@ -418,13 +418,13 @@ namespace TView
                                 {
                                     // Bits must be parsed before the code lines, because the sign
                                     // extension below uses it as a shift count.
-                                    sensor_info_list[port_num].Channels[channel_type].Bits =
+                                    sensor_info_list[port_num].Channels[channel_index].Bits =
                                         Convert.ToInt32((Tokens.GetToken(line, 0)));
 
                                     if (Tokens.GetToken(line, 2).CompareTo("signed") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].Signed = true;
+                                        sensor_info_list[port_num].Channels[channel_index].Signed = true;
                                     else
-                                        sensor_info_list[port_num].Channels[channel_type].Signed = false;
+                                        sensor_info_list[port_num].Channels[channel_index].Signed = false;
 
                                     error_string = "";
                                 }
@@ -446,18 +446,18 @@ namespace TView
                                 // not hex throws FormatException, which is not a
                                 // DeviceComParseException, so it is logged and rethrown below
                                 // rather than recorded as a parse error.
-                                sensor_info_list[port_num].Channels[channel_type].MaxCode =
+                                sensor_info_list[port_num].Channels[channel_index].MaxCode =
                                     Convert.ToInt32(Tokens.GetToken(line, 0), 16);
 
                                 // if ADC value is signed, convert to a negative value
-                                if (sensor_info_list[port_num].Channels[channel_type].Signed &&
-                                    ((sensor_info_list[port_num].Channels[channel_type].MaxCode) &
-                                        (1 << (sensor_info_list[port_num].Channels[channel_type].Bits - 1))) != 0)
-                                    sensor_info_list[port_num].Channels[channel_type].MaxCode = -(1 <<
-                                        (sensor_info_list[port_num].Channels[channel_type].Bits)) + 
-                                        sensor_info_list[port_num].Channels[channel_type].MaxCode;
+                                if (sensor_info_list[port_num].Channels[channel_index].Signed &&
+                                    ((sensor_info_list[port_num].Channels[channel_index].MaxCode) &
+                                        (1 << (sensor_info_list[port_num].Channels[channel_index].Bits - 1))) != 0)
+                                    sensor_info_list[port_num].Channels[channel_index].MaxCode = -(1 <<
+                                        (sensor_info_list[port_num].Channels[channel_index].Bits)) + 
+                                        sensor_info_list[port_num].Channels[channel_index].MaxCode;
 
-                                sensor_info_list[port_num].Channels[channel_type].MaxMeasurement =
+                                sensor_info_list[port_num].Channels[channel_index].MaxMeasurement =
                                     Convert.ToDouble(Tokens.GetToken(line, 1));
 
                                 error_string = "";
@@ -475,18 +475,18 @@ namespace TView
 
                             if (Tokens.NumTokens(line) == 2)
                             {
-                                sensor_info_list[port_num].Channels[channel_type].MinCode =
+                                sensor_info_list[port_num].Channels[channel_index].MinCode =
                                     Convert.ToInt32(Tokens.GetToken(line, 0), 16);
 
                                 // if ADC value is signed, convert to a negative value
-                                if (sensor_info_list[port_num].Channels[channel_type].Signed &&
-                                    ((sensor_info_list[port_num].Channels[channel_type].MinCode) &
-                                        (1 << (sensor_info_list[port_num].Channels[channel_type].Bits - 1))) != 0)
-                                    sensor_info_list[port_num].Channels[channel_type].MinCode = -(1 <<
-                                        (sensor_info_list[port_num].Channels[channel_type].Bits)) + 
-                                        sensor_info_list[port_num].Channels[channel_type].MinCode;
+                                if (sensor_info_list[port_num].Channels[channel_index].Signed &&
+                                    ((sensor_info_list[port_num].Channels[channel_index].MinCode) &
+                                        (1 << (sensor_info_list[port_num].Channels[channel_index].Bits - 1))) != 0)
+                                    sensor_info_list[port_num].Channels[channel_index].MinCode = -(1 <<
+                                        (sensor_info_list[port_num].Channels[channel_index].Bits)) + 
+                                        sensor_info_list[port_num].Channels[channel_index].MinCode;
 
-                                sensor_info_list[port_num].Channels[channel_type].MinMeasurement =
+                                sensor_info_list[port_num].Channels[channel_index].MinMeasurement =
                                     Convert.ToDouble(Tokens.GetToken(line, 1));
 
                                 error_string = "";
@@ -504,7 +504,7 @@ namespace TView
 
                             if (Tokens.NumTokens(line) == 1)
                             {
-                                sensor_info_list[port_num].Channels[channel_type].Units = Tokens.GetToken(line, 0);
+                                sensor_info_list[port_num].Channels[channel_index].Units = Tokens.GetToken(line, 0);
                                 error_string = "";
                             }
                             AddError(error_string);
@@ -1008,7 +1008,7 @@ namespace TView
                         // filter and optional name for entries already created above.
                         for (int channel_num = 0; channel_num < num_chans; channel_num++)
                         {
-                            int channel_type = 0;
+                            int channel_index = 0;
 
                             line++;
 
@@ -1031,30 +1031,30 @@ namespace TView
                                     {
                                         break;
                                     }
-                                    channel_type *= 10;
-                                    channel_type += Convert.ToInt32(tstr[i]) - Convert.ToInt32('0');
+                                    channel_index *= 10;
+                                    channel_index += Convert.ToInt32(tstr[i]) - Convert.ToInt32('0');
                                 }
 
                                 // get the channel char
                                 String tchar = tstr.Substring(i);
-                                if (tchar != null && tchar.CompareTo("") != 0 && channel_type > 0)
+                                if (tchar != null && tchar.CompareTo("") != 0 && channel_index > 0)
                                 {
                                     // From here on, every field of this channel is written to the
                                     // entry named by the reply, not by channel_num. So a reply
                                     // that lists channels out of order still lands each block on
                                     // the right channel.
-                                    channel_type -= 1;
+                                    channel_index -= 1;
                                     if (tchar.CompareTo("T") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                             DeviceChannelType.DEVICE_CHANNEL_TYPE_TEMPERATURE;
                                     else if (tchar.CompareTo("H") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                             DeviceChannelType.DEVICE_CHANNEL_TYPE_HUMIDITY;
                                     else if (tchar.CompareTo("P") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                             DeviceChannelType.DEVICE_CHANNEL_TYPE_PRESSURE;
                                     else
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                             DeviceChannelType.DEVICE_CHANNEL_TYPE_UNKNOWN;
 
                                     error_string = "";
@@ -1076,13 +1076,13 @@ namespace TView
                                     (Tokens.GetToken(line, 2).CompareTo("signed") == 0 ||
                                     Tokens.GetToken(line, 2).CompareTo("unsigned") == 0))
                                 {
-                                    sensor_info_list[port_num].Channels[channel_type].Bits =
+                                    sensor_info_list[port_num].Channels[channel_index].Bits =
                                         Convert.ToInt32((Tokens.GetToken(line, 0)));
 
                                     if (Tokens.GetToken(line, 2).CompareTo("signed") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].Signed = true;
+                                        sensor_info_list[port_num].Channels[channel_index].Signed = true;
                                     else
-                                        sensor_info_list[port_num].Channels[channel_type].Signed = false;
+                                        sensor_info_list[port_num].Channels[channel_index].Signed = false;
 
                                     error_string = "";
                                 }
@@ -1099,18 +1099,18 @@ namespace TView
 
                             if (Tokens.NumTokens(line) == 2)
                             {
-                                sensor_info_list[port_num].Channels[channel_type].MaxCode =
+                                sensor_info_list[port_num].Channels[channel_index].MaxCode =
                                     Convert.ToInt32(Tokens.GetToken(line, 0), 16);
 
                                 // if ADC value is signed, convert to a negative value
-                                if (sensor_info_list[port_num].Channels[channel_type].Signed &&
-                                    ((sensor_info_list[port_num].Channels[channel_type].MaxCode) &
-                                        (1 << (sensor_info_list[port_num].Channels[channel_type].Bits - 1))) != 0)
-                                    sensor_info_list[port_num].Channels[channel_type].MaxCode = -(1 <<
-                                        (sensor_info_list[port_num].Channels[channel_type].Bits)) +
-                                        sensor_info_list[port_num].Channels[channel_type].MaxCode;
+                                if (sensor_info_list[port_num].Channels[channel_index].Signed &&
+                                    ((sensor_info_list[port_num].Channels[channel_index].MaxCode) &
+                                        (1 << (sensor_info_list[port_num].Channels[channel_index].Bits - 1))) != 0)
+                                    sensor_info_list[port_num].Channels[channel_index].MaxCode = -(1 <<
+                                        (sensor_info_list[port_num].Channels[channel_index].Bits)) +
+                                        sensor_info_list[port_num].Channels[channel_index].MaxCode;
 
-                                sensor_info_list[port_num].Channels[channel_type].MaxMeasurement =
+                                sensor_info_list[port_num].Channels[channel_index].MaxMeasurement =
                                     Convert.ToDouble(Tokens.GetToken(line, 1));
 
                                 error_string = "";
@@ -1128,18 +1128,18 @@ namespace TView
 
                             if (Tokens.NumTokens(line) == 2)
                             {
-                                sensor_info_list[port_num].Channels[channel_type].MinCode =
+                                sensor_info_list[port_num].Channels[channel_index].MinCode =
                                     Convert.ToInt32(Tokens.GetToken(line, 0), 16);
 
                                 // if ADC value is signed, convert to a negative value
-                                if (sensor_info_list[port_num].Channels[channel_type].Signed &&
-                                    ((sensor_info_list[port_num].Channels[channel_type].MinCode) &
-                                        (1 << (sensor_info_list[port_num].Channels[channel_type].Bits - 1))) != 0)
-                                    sensor_info_list[port_num].Channels[channel_type].MinCode = -(1 <<
-                                        (sensor_info_list[port_num].Channels[channel_type].Bits)) +
-                                        sensor_info_list[port_num].Channels[channel_type].MinCode;
+                                if (sensor_info_list[port_num].Channels[channel_index].Signed &&
+                                    ((sensor_info_list[port_num].Channels[channel_index].MinCode) &
+                                        (1 << (sensor_info_list[port_num].Channels[channel_index].Bits - 1))) != 0)
+                                    sensor_info_list[port_num].Channels[channel_index].MinCode = -(1 <<
+                                        (sensor_info_list[port_num].Channels[channel_index].Bits)) +
+                                        sensor_info_list[port_num].Channels[channel_index].MinCode;
 
-                                sensor_info_list[port_num].Channels[channel_type].MinMeasurement =
+                                sensor_info_list[port_num].Channels[channel_index].MinMeasurement =
                                     Convert.ToDouble(Tokens.GetToken(line, 1));
 
                                 error_string = "";
@@ -1157,7 +1157,7 @@ namespace TView
 
                             if (Tokens.NumTokens(line) == 1)
                             {
-                                sensor_info_list[port_num].Channels[channel_type].Units = Tokens.GetToken(line, 0);
+                                sensor_info_list[port_num].Channels[channel_index].Units = Tokens.GetToken(line, 0);
                                 error_string = "";
                             }
                             AddError(error_string);
@@ -1180,7 +1180,7 @@ namespace TView
                                     Tokens.GetToken(line, 3).CompareTo("last") == 0 &&
                                     Tokens.GetToken(line, 4).CompareTo("output") == 0)
                                 {
-                                    sensor_info_list[port_num].Channels[channel_type].Filter = "IIR filter " +
+                                    sensor_info_list[port_num].Channels[channel_index].Filter = "IIR filter " +
                                         Tokens.GetToken(line, 2) + " last output";
 
                                     error_string = "";
@@ -1668,7 +1668,7 @@ namespace TView
                         // 1-based channel number parsed from each block.
                         for (int channel_num = 0; channel_num < num_chans; channel_num++)
                         {
-                            int channel_type = 0;
+                            int channel_index = 0;
 
                             line++;
 
@@ -1690,28 +1690,28 @@ namespace TView
                                     {
                                         break;
                                     }
-                                    channel_type *= 10;
-                                    channel_type += Convert.ToInt32(tstr[i]) - Convert.ToInt32('0');
+                                    channel_index *= 10;
+                                    channel_index += Convert.ToInt32(tstr[i]) - Convert.ToInt32('0');
                                 }
 
                                 // get the channel char
                                 String tchar = tstr.Substring(i);
-                                if (tchar != null && tchar.CompareTo("") != 0 && channel_type > 0)
+                                if (tchar != null && tchar.CompareTo("") != 0 && channel_index > 0)
                                 {
                                     // The index must exist in Channels, which was populated by the
                                     // calibration-points loop earlier for this port.
-                                    channel_type -= 1;
+                                    channel_index -= 1;
                                     if (tchar.CompareTo("T") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                         DeviceChannelType.DEVICE_CHANNEL_TYPE_TEMPERATURE;
                                     else if (tchar.CompareTo("H") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                         DeviceChannelType.DEVICE_CHANNEL_TYPE_HUMIDITY;
                                     else if (tchar.CompareTo("P") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                         DeviceChannelType.DEVICE_CHANNEL_TYPE_PRESSURE;
                                     else
-                                        sensor_info_list[port_num].Channels[channel_type].ChannelType =
+                                        sensor_info_list[port_num].Channels[channel_index].ChannelType =
                                         DeviceChannelType.DEVICE_CHANNEL_TYPE_UNKNOWN;
 
                                     error_string = "";
@@ -1733,13 +1733,13 @@ namespace TView
                                     (Tokens.GetToken(line, 2).CompareTo("signed") == 0 ||
                                     Tokens.GetToken(line, 2).CompareTo("unsigned") == 0))
                                 {
-                                    sensor_info_list[port_num].Channels[channel_type].Bits =
+                                    sensor_info_list[port_num].Channels[channel_index].Bits =
                                         Convert.ToInt32((Tokens.GetToken(line, 0)));
 
                                     if (Tokens.GetToken(line, 2).CompareTo("signed") == 0)
-                                        sensor_info_list[port_num].Channels[channel_type].Signed = true;
+                                        sensor_info_list[port_num].Channels[channel_index].Signed = true;
                                     else
-                                        sensor_info_list[port_num].Channels[channel_type].Signed = false;
+                                        sensor_info_list[port_num].Channels[channel_index].Signed = false;
 
                                     error_string = "";
                                 }
@@ -1756,18 +1756,18 @@ namespace TView
 
                             if (Tokens.NumTokens(line) == 2)
                             {
-                                sensor_info_list[port_num].Channels[channel_type].MaxCode =
+                                sensor_info_list[port_num].Channels[channel_index].MaxCode =
                                     Convert.ToInt32(Tokens.GetToken(line, 0), 16);
 
                                 // if ADC value is signed, convert to a negative value
-                                if (sensor_info_list[port_num].Channels[channel_type].Signed &&
-                                    ((sensor_info_list[port_num].Channels[channel_type].MaxCode) &
-                                        (1 << (sensor_info_list[port_num].Channels[channel_type].Bits - 1))) != 0)
-                                    sensor_info_list[port_num].Channels[channel_type].MaxCode = -(1 <<
-                                        (sensor_info_list[port_num].Channels[channel_type].Bits)) +
-                                        sensor_info_list[port_num].Channels[channel_type].MaxCode;
+                                if (sensor_info_list[port_num].Channels[channel_index].Signed &&
+                                    ((sensor_info_list[port_num].Channels[channel_index].MaxCode) &
+                                        (1 << (sensor_info_list[port_num].Channels[channel_index].Bits - 1))) != 0)
+                                    sensor_info_list[port_num].Channels[channel_index].MaxCode = -(1 <<
+                                        (sensor_info_list[port_num].Channels[channel_index].Bits)) +
+                                        sensor_info_list[port_num].Channels[channel_index].MaxCode;
 
-                                sensor_info_list[port_num].Channels[channel_type].MaxMeasurement =
+                                sensor_info_list[port_num].Channels[channel_index].MaxMeasurement =
                                     Convert.ToDouble(Tokens.GetToken(line, 1));
 
                                 error_string = "";
@@ -1785,18 +1785,18 @@ namespace TView
 
                             if (Tokens.NumTokens(line) == 2)
                             {
-                                sensor_info_list[port_num].Channels[channel_type].MinCode =
+                                sensor_info_list[port_num].Channels[channel_index].MinCode =
                                     Convert.ToInt32(Tokens.GetToken(line, 0), 16);
 
                                 // if ADC value is signed, convert to a negative value
-                                if (sensor_info_list[port_num].Channels[channel_type].Signed &&
-                                    ((sensor_info_list[port_num].Channels[channel_type].MinCode) &
-                                        (1 << (sensor_info_list[port_num].Channels[channel_type].Bits - 1))) != 0)
-                                    sensor_info_list[port_num].Channels[channel_type].MinCode = -(1 <<
-                                        (sensor_info_list[port_num].Channels[channel_type].Bits)) +
-                                        sensor_info_list[port_num].Channels[channel_type].MinCode;
+                                if (sensor_info_list[port_num].Channels[channel_index].Signed &&
+                                    ((sensor_info_list[port_num].Channels[channel_index].MinCode) &
+                                        (1 << (sensor_info_list[port_num].Channels[channel_index].Bits - 1))) != 0)
+                                    sensor_info_list[port_num].Channels[channel_index].MinCode = -(1 <<
+                                        (sensor_info_list[port_num].Channels[channel_index].Bits)) +
+                                        sensor_info_list[port_num].Channels[channel_index].MinCode;
 
-                                sensor_info_list[port_num].Channels[channel_type].MinMeasurement =
+                                sensor_info_list[port_num].Channels[channel_index].MinMeasurement =
                                     Convert.ToDouble(Tokens.GetToken(line, 1));
 
                                 error_string = "";
@@ -1814,7 +1814,7 @@ namespace TView
 
                             if (Tokens.NumTokens(line) == 1)
                             {
-                                sensor_info_list[port_num].Channels[channel_type].Units = Tokens.GetToken(line, 0);
+                                sensor_info_list[port_num].Channels[channel_index].Units = Tokens.GetToken(line, 0);
                                 error_string = "";
                             }
                             AddError(error_string);
@@ -1835,7 +1835,7 @@ namespace TView
                                     Tokens.GetToken(line, 3).CompareTo("last") == 0 &&
                                     Tokens.GetToken(line, 4).CompareTo("output") == 0)
                                 {
-                                    sensor_info_list[port_num].Channels[channel_type].Filter = "IIR filter " +
+                                    sensor_info_list[port_num].Channels[channel_index].Filter = "IIR filter " +
                                         Tokens.GetToken(line, 2) + " last output";
 
                                     error_string = "";
