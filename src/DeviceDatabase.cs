@@ -138,8 +138,7 @@ namespace TView
             // asynchronously, so the change may not have happened yet when this returns.
             if (DebugForm.InvokeRequired)
             {
-                var ret = new SetDebugFormVisibleDelegate(SetDebugFormVisible);
-                DebugForm.BeginInvoke(ret, new object[] { value });
+                DebugForm.BeginInvoke(new SetDebugFormVisibleDelegate(SetDebugFormVisible), new object[] { value });
             }
             else
             {
@@ -391,7 +390,7 @@ namespace TView
             }
             set
             {
-                this["DeviceDatabase"] = (TView.DeviceDataElementCollection)value;
+                this["DeviceDatabase"] = value;
             }
         }
     }
@@ -1019,8 +1018,8 @@ namespace TView
                                 // ok, we have a primary version.  Let's save it to a place that the current version will also
                                 // be saved to if it changes....  That way, if we update again, we can repeat this process the next time
                                 // time...
-                                string newConfigFilename = Path.GetDirectoryName(fileMap.ExeConfigFilename);
-                                if (!Directory.Exists(newConfigFilename)) Directory.CreateDirectory(newConfigFilename);
+                                string newConfigDirectory = Path.GetDirectoryName(fileMap.ExeConfigFilename);
+                                if (!Directory.Exists(newConfigDirectory)) Directory.CreateDirectory(newConfigDirectory);
                                 // Over the file that the save above has just made; once only,
                                 // should the old file lack the section too.
                                 File.Copy(oldConfigFilename, fileMap.ExeConfigFilename, true);

@@ -98,7 +98,7 @@ namespace TView
         public void UpdateAlarm(StatusFusion sender, StatusFusion.CommonEvent ev) { Changed(); }
         public void AddTest(StatusFusion sender, StatusFusion.CommonEvent ev) { Add(sender, ev, StatusFusion.EventType.TEST); }
         public void UpdateTest(StatusFusion sender, StatusFusion.CommonEvent ev) { Changed(); }
-        public void AddCommuncationLost(StatusFusion sender, StatusFusion.CommonEvent ev) { Add(sender, ev, StatusFusion.EventType.COMMUNICATION_LOST); }
+        public void AddCommunicationLost(StatusFusion sender, StatusFusion.CommonEvent ev) { Add(sender, ev, StatusFusion.EventType.COMMUNICATION_LOST); }
         public void UpdateCommunicationLost(StatusFusion sender, StatusFusion.CommonEvent ev) { Changed(); }
         public void AddLastReviewed(StatusFusion sender, StatusFusion.CommonEvent ev) { Add(sender, ev, StatusFusion.EventType.LAST_REVIEWED); }
         public void UpdateLastReviewed(StatusFusion sender, StatusFusion.CommonEvent ev) { Changed(); }

@@ -42,7 +42,7 @@ namespace TView
         /// Next schedule ID to hand out. After loading it is one above the largest stored ID, and
         /// never below 1.
         /// </summary>
-        private int _count = 0;
+        private int _next_id = 0;
         /// <summary>
         /// Guards Schedules and Threads together. Code outside the class can also reach Schedules,
         /// so readers there get no protection from this mutex.
@@ -67,7 +67,7 @@ namespace TView
             ScheduleRemoving = null;
             ScheduleRemoved = null;
             ScheduleAdded = null;
-            _count = 0;
+            _next_id = 0;
             _schedule_mutex = new Mutex(false);
             DeviceDatabase.Instance.DeviceRemoving += new DeviceDatabase.DeviceRemovedEventHandler(DeviceRemoving);
             UserInfo.Instance.Changed += new UserInfo.ChangedDelegate(Instance_Changed);
@@ -178,14 +178,14 @@ namespace TView
         }
 
         /// <summary>
-        /// The ID is taken from _count and _count is bumped under the mutex, so two adds never get
+        /// The ID is taken from _next_id and _next_id is bumped under the mutex, so two adds never get
         /// the same ID. The returned value equals ds.ID. If building the reader throws, a null
         /// placeholder keeps Threads aligned with Schedules and the schedule is still kept and saved.
         /// </summary>
         public int Add(DownloadSchedule ds)
         {
             _schedule_mutex.WaitOne();
-            ds.ID = _count++;
+            ds.ID = _next_id++;
             Schedules.Add(ds);
             try
             {
@@ -650,7 +650,7 @@ namespace TView
                     // Assigning Schedules also starts the readers and saves the file.
                     instance = new DownloadDatabase();
                     instance.Schedules = config.DownloadDatabaseElement;
-                    instance._count = maxid;
+                    instance._next_id = maxid;
                     break;
                 }
             }
@@ -783,7 +783,7 @@ namespace TView
                     if (config.DownloadDatabaseElement[i].ID >= maxid)
                         maxid = config.DownloadDatabaseElement[i].ID + 1;
                 instance.Schedules = config.DownloadDatabaseElement;
-                instance._count = maxid;
+                instance._next_id = maxid;
             }
             catch (ConfigurationErrorsException e)
             {

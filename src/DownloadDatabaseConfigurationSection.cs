@@ -21,7 +21,7 @@ namespace TView
             }
             set
             {
-                this["DownloadDatabase"] = (TView.DownloadScheduleElementCollection)value;
+                this["DownloadDatabase"] = value;
             }
         }
     }

@@ -762,7 +762,7 @@ namespace TView
             }
 
             _communication_lost.Insert(idx + 1, communication_lost);
-            DeviceStatusWindow.Instance.AddCommuncationLost(this, communication_lost);
+            DeviceStatusWindow.Instance.AddCommunicationLost(this, communication_lost);
         }
 
         //---------------------------------------------------------------------
@@ -780,7 +780,7 @@ namespace TView
             {
                 _communication_lost_zombie.Remove(communication_lost);
                 _communication_lost.Add(communication_lost);
-                DeviceStatusWindow.Instance.AddCommuncationLost(this, communication_lost);
+                DeviceStatusWindow.Instance.AddCommunicationLost(this, communication_lost);
             }
             else
                 DeviceStatusWindow.Instance.UpdateCommunicationLost(this, communication_lost);
@@ -1018,8 +1018,7 @@ namespace TView
                 // window; otherwise AddNewCurrent pairs it on a later reading.
                 if (d.PossibleMatchingAlarms.Count() > 0 && _last_current_update >= d.LatestEnd)
                 {
-                    Alarm aa = d.PossibleMatchingAlarms.Last();
-                    MakeMatch(aa, d);
+                    MakeMatch(d.PossibleMatchingAlarms.Last(), d);
                 }
             }
         }
@@ -1075,12 +1074,12 @@ namespace TView
         //---------------------------------------------------------------------
         protected void AddNewCurrent(DeviceCurrent current)
         {
-            bool immediatelyEnd = false;
+            bool firstReading = false;
             // DateTime's default year 1 marks that no live reading has arrived yet; alarms already
             // active on the very first reading get no known start, because the moment they began
             // is not observed.
             if (_last_current_update.Year == 1)
-                immediatelyEnd = true;
+                firstReading = true;
 
             // Set before matching so that pending download alarms and new live alarms are judged
             // against this reading's time, not the previous one.
@@ -1101,8 +1100,7 @@ namespace TView
                         // the download alarm, so waiting for more candidates gains nothing.
                         if (d.IsEnded && d.PossibleMatchingAlarms.Count() > 0 && _last_current_update >= d.LatestEnd)
                         {
-                            Alarm a = d.PossibleMatchingAlarms.Last();
-                            MakeMatch(a, d);
+                            MakeMatch(d.PossibleMatchingAlarms.Last(), d);
                         }
                     }
                 }
@@ -1169,7 +1167,7 @@ namespace TView
                     if (current_value != null && curr_alarm == null && current_value.Alarm != AlarmLimit.NEITHER)
                     {
                         curr_alarm = new Alarm(i, j, current_value.Alarm);
-                        if (!immediatelyEnd)
+                        if (!firstReading)
                         {
                             curr_alarm.StartKnown = true;
                             curr_alarm.Start = _last_current_update;
