@@ -149,20 +149,20 @@ namespace TView
                 {
                     sensorNameHeader.Text = "Sensor Names: ";
                     serialNumber = new string[4];
-                    DeviceSensorInfoList downloadLocations = deviceCom.DownloadSensorInfo();
+                    DeviceSensorInfoList sensorInfoList = deviceCom.DownloadSensorInfo();
                     for (int i = 0; i < 4; i++)
                     {
                         // Only ports that report a sensor get a visible, enabled row and a recorded
                         // old name. Unconnected ports keep a null old name, so okButton_Click skips
                         // them.
-                        sensorStaticLabel[i].Visible = downloadLocations[i].IsSensorConnected;
-                        sensorNameTextBox[i].Enabled = downloadLocations[i].IsSensorConnected;
-                        sensorNameTextBox[i].Visible = downloadLocations[i].IsSensorConnected;
-                        if (downloadLocations[i].IsSensorConnected)
+                        sensorStaticLabel[i].Visible = sensorInfoList[i].IsSensorConnected;
+                        sensorNameTextBox[i].Enabled = sensorInfoList[i].IsSensorConnected;
+                        sensorNameTextBox[i].Visible = sensorInfoList[i].IsSensorConnected;
+                        if (sensorInfoList[i].IsSensorConnected)
                         {
-                            oldSensorName[i] = downloadLocations[i].SensorName;
-                            sensorNameTextBox[i].Text = downloadLocations[i].SensorName;
-                            serialNumber[i] = downloadLocations[i].SerialNumber;
+                            oldSensorName[i] = sensorInfoList[i].SensorName;
+                            sensorNameTextBox[i].Text = sensorInfoList[i].SensorName;
+                            serialNumber[i] = sensorInfoList[i].SerialNumber;
                         }
                     }
                 }
@@ -181,25 +181,19 @@ namespace TView
         public bool isNewFirmware(string firmwareVersion)
         {
             bool isNew = false;
-            int i;
             int major;
-            int minor;
-            bool result;
+            int build;
             string[] version = firmwareVersion.Split('.');
-            result = int.TryParse(version[0], out i);
-            if (result == true) {
-                major = i;
+            if (int.TryParse(version[0], out major)) {
                 if (major > 5)
                 {
                     isNew = true;
                 }
                 else if (major == 5)
                 {
-                    result = int.TryParse(version[2], out i);
-                    if (result == true)
+                    if (int.TryParse(version[2], out build))
                     {
-                        minor = i;
-                        if (minor >= 12)
+                        if (build >= 12)
                         {
                             isNew = true;
                         }

@@ -116,7 +116,6 @@ namespace TView
 
         private void editButton_Click(object sender, EventArgs e)
         {
-            DataGridView device = deviceGrid;
             if (deviceGrid.SelectedCells.Count == 0) return;
             int index = deviceGrid.SelectedCells[0].RowIndex;
 

@@ -39,28 +39,28 @@ namespace TView
         /// </summary>
         public void updateNames(String device, String port, String name)
         {
-            Dictionary<String, String> devs;
+            Dictionary<String, String> portNames;
 
             lock (thisLock)
             {
                 // Dictionary rejects a null key, so device and port must not be null.
-                if (deviceSensorNames.TryGetValue(device, out devs))
+                if (deviceSensorNames.TryGetValue(device, out portNames))
                 {
-                    String name2;
-                    if (devs.TryGetValue(port, out name2))
+                    String oldName;
+                    if (portNames.TryGetValue(port, out oldName))
                     {
-                        devs[port] = name;
+                        portNames[port] = name;
                     }
                     else
                     {
-                        devs.Add(port, name);
+                        portNames.Add(port, name);
                     }
                 }
                 else
                 {
-                    devs = new Dictionary<String, String>();
-                    devs.Add(port, name);
-                    deviceSensorNames.Add(device, devs);
+                    portNames = new Dictionary<String, String>();
+                    portNames.Add(port, name);
+                    deviceSensorNames.Add(device, portNames);
                 }
             }
         }
@@ -68,20 +68,20 @@ namespace TView
         /// <summary>
         /// Returns null when either the device or the port has no entry.
         /// </summary>
-        public String getDeviceName(String device, String port)
+        public String getSensorName(String device, String port)
         {
-            Dictionary<String, String> devs;
-            String devName = null;
+            Dictionary<String, String> portNames;
+            String sensorName = null;
 
-            if (deviceSensorNames.TryGetValue(device, out devs))
+            if (deviceSensorNames.TryGetValue(device, out portNames))
             {
                 String name;
-                if (devs.TryGetValue(port, out name))
+                if (portNames.TryGetValue(port, out name))
                 {
-                    devName = name;
+                    sensorName = name;
                 }
             }
-            return devName;
+            return sensorName;
         }
 
     }

@@ -305,8 +305,8 @@ namespace TView
                     {
                         // Port number as a single character, e.g. i = 0 gives '1' and i = 3 gives '4'.
                         // Only the first digit is kept.
-                        char[] port = (i+1).ToString().ToCharArray();
-                        deviceCom.UpdateSensorInfo(port[0], sensorNameTextBox[i].Text);
+                        char[] portDigits = (i+1).ToString().ToCharArray();
+                        deviceCom.UpdateSensorInfo(portDigits[0], sensorNameTextBox[i].Text);
                     }
                 }
             }

@@ -47,8 +47,8 @@ namespace TView.Tests
         {
             TV2SensorNames.Instance.updateNames("SN1001", "1", "Fridge");
             TV2SensorNames.Instance.updateNames("SN1001", "1", "Freezer");
-            Assert.Equal("Freezer", TV2SensorNames.Instance.getDeviceName("SN1001", "1"));
-            Assert.Null(TV2SensorNames.Instance.getDeviceName("SN1001", "2"));
+            Assert.Equal("Freezer", TV2SensorNames.Instance.getSensorName("SN1001", "1"));
+            Assert.Null(TV2SensorNames.Instance.getSensorName("SN1001", "2"));
         }
 
         [Fact]
