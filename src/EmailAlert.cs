@@ -285,9 +285,9 @@ namespace TView
             {
    		// A chain error is accepted if the exact certificate is already in the current user's
    		// personal store, where approved exceptions are saved.
-   		X509Store x509storex = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-		x509storex.Open(OpenFlags.ReadWrite);
-		if (x509storex.Certificates.Contains(certificate))
+   		X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+		store.Open(OpenFlags.ReadWrite);
+		if (store.Certificates.Contains(certificate))
 		{
 		    return true;
 		}
@@ -300,7 +300,7 @@ namespace TView
 		{
 		    // Saving the approved certificate means later connections to this server pass the
 		    // Contains check without prompting again.
-		    x509storex.Add(new X509Certificate2(certificate));
+		    store.Add(new X509Certificate2(certificate));
 		    return true;
 		}
 

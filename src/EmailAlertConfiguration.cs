@@ -275,9 +275,9 @@ namespace TView
 	    }
 
 	    // The last entry has no trailing comma, so it is collected after the loop.
-	    string sendto1 = SendTo.Substring(first,SendTo.Length-first).Trim();
-	    if (sendto1.Length > 0)
-		SendToAddressList.Add(sendto1);
+	    string last = SendTo.Substring(first,SendTo.Length-first).Trim();
+	    if (last.Length > 0)
+		SendToAddressList.Add(last);
 
 	    return SendToAddressList;
 	}

@@ -61,8 +61,8 @@ namespace TView.Tests
 
             string mail = _smtp.WaitForMessage(10000);
             Assert.Contains("Subject: TView alert", mail);
-            int message = mail.IndexOf("Battery low on the test device");
-            Assert.True(message > 0 && mail.IndexOf("Configured body") > message);
+            int messageAt = mail.IndexOf("Battery low on the test device");
+            Assert.True(messageAt > 0 && mail.IndexOf("Configured body") > messageAt);
             Assert.Equal("alice:s3cret", _smtp.Credentials);
             Assert.Equal(State.SENT, WaitForEnd("relay").State);
         }
