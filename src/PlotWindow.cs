@@ -25,7 +25,7 @@ namespace TView
         private AboutWindow _about = null;
         private System.Drawing.Color[] tab_colors = null;
         private List<int> _deviceComboBoxIDs;
-        private int _selectedDeviceDataID;
+        private int _selectedDeviceIndex;
         private int _selectedPort;
         private bool _settingAutoRange;
         private string[] _args;
@@ -51,7 +51,7 @@ namespace TView
             ecw = null;
             rcw = null;
             _deviceComboBoxIDs = new List<int>();
-            _selectedDeviceDataID = -1;
+            _selectedDeviceIndex = -1;
             _selectedPort = -1;
             _settingAutoRange = false;
             _tip = new ToolTip();
@@ -246,13 +246,13 @@ namespace TView
                 {
                     deviceComboBox.SelectedIndex = index_to_select;
                 }
-                else _selectedDeviceDataID = -1;
+                else _selectedDeviceIndex = -1;
             }
         }
 
         private int GetSelectedDeviceDataID()
         {
-            int device_data_index = _selectedDeviceDataID;
+            int device_data_index = _selectedDeviceIndex;
             // An out-of-range position, including -1 for no selection, gives -1. The database
             // lookups then find no device.
             if ((device_data_index < 0) || (device_data_index >= _deviceComboBoxIDs.Count)) return -1;
@@ -340,7 +340,7 @@ namespace TView
                         DeviceLink link = handle.DeviceLink;
                         // Block-complete events refresh the scale controls while a download is
                         // running.
-                        link.DownloadBlockComplete += new DeviceLink.DownloadCompleteDelegate(tv_DownloadSensorDataBlockCompleteEvent);
+                        link.DownloadBlockComplete += new DeviceLink.DownloadCompleteDelegate(link_DownloadBlockComplete);
                     }
                 }
             }
@@ -377,7 +377,7 @@ namespace TView
             UpdateDownloadButton();
         }
 
-        private void tv_DownloadSensorDataBlockCompleteEvent(DeviceLink sender, DeviceDownloadInfo info, Exception e)
+        private void link_DownloadBlockComplete(DeviceLink sender, DeviceDownloadInfo info, Exception e)
         {
             if (this.IsDisposed) return;
             SetScaleEnabled();
@@ -1118,7 +1118,7 @@ namespace TView
                 deviceComboBox.SelectedIndex = -1;
             // The combo position is read again, because FillDeviceComboBox and the cancel branch
             // may have changed it.
-            _selectedDeviceDataID = deviceComboBox.SelectedIndex;
+            _selectedDeviceIndex = deviceComboBox.SelectedIndex;
         }
 
         private void valid_device_selected()
@@ -1274,14 +1274,12 @@ namespace TView
 
         private void deviceComboBoxSelectedChanged(object sender, EventArgs e)
         {
-            // _selectedDeviceDataID holds the combo box position, not a device ID.
-            // GetSelectedDeviceDataID maps it through _deviceComboBoxIDs.
-            _selectedDeviceDataID = deviceComboBox.SelectedIndex;
+            _selectedDeviceIndex = deviceComboBox.SelectedIndex;
             // Don't allow a device that's not connected to be selected
             if (DeviceLinkDatabase.Instance.Get(GetSelectedDeviceDataID()) == null)
             {
                 deviceComboBox.SelectedIndex = -1;
-                _selectedDeviceDataID = -1;
+                _selectedDeviceIndex = -1;
             }
             else
             {
@@ -1292,7 +1290,7 @@ namespace TView
                     Debug.status("Selected device '" + name + "'");
             }
 
-            if (_selectedDeviceDataID >= 0)
+            if (_selectedDeviceIndex >= 0)
                 valid_device_selected();
             else
                 no_device_selected();
@@ -1304,7 +1302,7 @@ namespace TView
             // Entry 0 of the combo box is "All Sensors", so subtracting one maps it to -1, meaning
             // every port. "Sensor 1" maps to port 0.
             _selectedPort = portComboBox.SelectedIndex - 1;
-            if (_selectedDeviceDataID >= 0)
+            if (_selectedDeviceIndex >= 0)
                 valid_device_selected();
             else
                 no_device_selected();
@@ -1325,9 +1323,9 @@ namespace TView
             this.Enabled = false;
         }
 
-        private void ShowDeviceEdit(int device_index) 
+        private void ShowDeviceEdit(int device_data_id) 
         {
-            dm = new DeviceManagerWindow(DeviceDatabase.Instance.Get(device_index));
+            dm = new DeviceManagerWindow(DeviceDatabase.Instance.Get(device_data_id));
             // The editor is shown only when _is_cancel is true right after construction.
             if (dm._is_cancel)
             {
@@ -1339,9 +1337,9 @@ namespace TView
             }
         }
 
-        private void ShowCommDiag(int device_index)
+        private void ShowCommDiag(int device_data_id)
         {
-            DeviceData data = DeviceDatabase.Instance.Get(device_index);
+            DeviceData data = DeviceDatabase.Instance.Get(device_data_id);
             if (data != null) data.DebugFormVisible = true;
             Enable();
         }
@@ -1390,8 +1388,7 @@ namespace TView
 
         private void renameTab(int index, String title)
         {
-            TabPage newTabPage = tabs[index];
-            newTabPage.Text = title;
+            tabs[index].Text = title;
         }
 
 
@@ -1525,9 +1522,9 @@ namespace TView
             this.Enabled = false;
         }
 
-        private void showAlarmSettings(int device_index) 
+        private void showAlarmSettings(int device_data_id) 
         {
-            asw = new AlarmSettings(device_index);
+            asw = new AlarmSettings(device_data_id);
             asw.Visible = true;
             asw.Owner = this;
             asw.FormClosed += new System.Windows.Forms.FormClosedEventHandler(childWindowClosed);
