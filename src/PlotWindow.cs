@@ -1829,10 +1829,11 @@ namespace TView
             else
             {
                 tdl.DownloadData = true;
-                // The date pickers give the day and the time pickers give the time of day. For
-                // example, a date of 3 May and a time of 14:30 give 3 May 14:30.
-                tdl.SelectedStart = start_date_picker.Value.Date.Add(start_time_picker.Value.TimeOfDay);
-                tdl.SelectedLast = end_date_picker.Value.Date.Add(end_time_picker.Value.TimeOfDay);
+                // The date pickers give the day and the time pickers give the time of day, to the
+                // whole second that they show (one filled from the clock also holds milliseconds).
+                // For example, a date of 3 May and a time of 14:30 give 3 May 14:30.
+                tdl.SelectedStart = start_date_picker.Value.Date.Add(TimeSpan.FromSeconds((int)start_time_picker.Value.TimeOfDay.TotalSeconds));
+                tdl.SelectedLast = end_date_picker.Value.Date.Add(TimeSpan.FromSeconds((int)end_time_picker.Value.TimeOfDay.TotalSeconds));
             }
 
             tdl.Port = GetSelectedPort();

@@ -300,13 +300,18 @@ namespace TView.Tests
             Assert.All(curves, c => Assert.True(c.DeviceDataID == id && c.NumPoints > 100));
         }
 
-        [Fact]
-        public void ACustomRangeFromThePickersLimitsTheDownload()
+        // The pickers show whole seconds, but those filled from the clock also hold its milliseconds.
+        [Theory]
+        [InlineData(0, 61)] // a range from one sample to another brings both
+        [InlineData(2, 60)] // a range that starts between two samples brings only those inside it
+        public void ACustomRangeFromThePickersLimitsTheDownload(int seconds_after_sample, int points)
         {
             int id = _stand_ins.Linked(new StandInOptions { Serial = "SNPW2", Store = 5 }, "Shed", out StandInDevice device);
             Start();
             LinkedStandIns.WaitFor(() => OnWindow(() => Field<ComboBox>("portComboBox").Items.Count == 5));
-            DateTime start = DateTime.Now.AddMinutes(-10), last = DateTime.Now.AddMinutes(-5);
+            // the stand-in stores a sample at every whole minute
+            DateTime minute = DateTime.Today.AddMinutes(Math.Floor(DateTime.Now.TimeOfDay.TotalMinutes));
+            DateTime start = minute.AddMinutes(-10).AddSeconds(seconds_after_sample), last = minute.AddMinutes(-5);
             OnWindow(() =>
             {
                 // Last Week sets the pickers to the week up to now
@@ -314,16 +319,16 @@ namespace TView.Tests
                 Assert.Equal(DateTime.Now.AddDays(-7).Date, Field<DateTimePicker>("start_date_picker").Value.Date);
                 Field<RadioButton>("customRadioButton").Checked = true;
                 Field<DateTimePicker>("start_date_picker").Value = start;
-                Field<DateTimePicker>("start_time_picker").Value = start;
+                Field<DateTimePicker>("start_time_picker").Value = start.AddMilliseconds(400);
                 Field<DateTimePicker>("end_date_picker").Value = last;
-                Field<DateTimePicker>("end_time_picker").Value = last;
+                Field<DateTimePicker>("end_time_picker").Value = last.AddMilliseconds(400);
                 return true;
             });
             List<Curve> curves = Download();
             Assert.Equal(4, curves.Count);
-            // one sample each 5 s over the 5 minutes (the pickers keep whole seconds)
-            Assert.All(curves, c => Assert.InRange(c.NumPoints, 59, 61));
-            Assert.All(curves.SelectMany(c => c.GetPoints()), p => Assert.InRange(p.Time, start.AddSeconds(-1), last));
+            // one sample each 5 s
+            Assert.All(curves, c => Assert.Equal(points, c.NumPoints));
+            Assert.All(curves.SelectMany(c => c.GetPoints()), p => Assert.InRange(p.Time, start, last));
         }
 
         [Fact]
