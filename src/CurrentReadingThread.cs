@@ -108,7 +108,8 @@ namespace TView
             DeviceLinkHandle handle = DeviceLinkDatabase.Instance.Get(device_data_id);
             if (handle == null)
             {
-                ReadFailed();
+                // before the links have looked at every address, the device may still be found
+                if (DeviceLinkDatabase.Instance.Searched) ReadFailed();
                 return;
             }
             DeviceLink link = handle.DeviceLink;

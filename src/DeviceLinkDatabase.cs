@@ -39,6 +39,7 @@ namespace TView
         private Thread _thread;
         private ManualResetEvent _stop;
         private TViewExit.ShutdownCallbackDelegate _shutdown_callback;
+        private volatile bool _searched;
 
         private DeviceLinkDatabase()
         {
@@ -55,6 +56,15 @@ namespace TView
                     if (handle.DeviceData.ID == device_data_id) return handle;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Whether every address to scan has been looked at since the start: until then, a device
+        /// without a link may still be found.
+        /// </summary>
+        public bool Searched
+        {
+            get { return _searched; }
         }
 
         /// <summary>
@@ -95,6 +105,7 @@ namespace TView
             {
                 _links.Clear();
             }
+            _searched = false;
         }
 
         private void ScanThread(ManualResetEvent stop)
@@ -109,6 +120,7 @@ namespace TView
                 {
                     Debug.log("Looking for devices failed: " + e.Message + Environment.NewLine + e.StackTrace);
                 }
+                _searched = true;
             }
             while (!stop.WaitOne(Settings.Default.DeviceScanInterval));
         }

@@ -94,15 +94,21 @@ namespace TView.Tests
         public void StatusListsAlarmsLowBatteryAndLostCommunication()
         {
             int id = _stand_ins.Linked(new StandInOptions { Serial = "SNCR2", Battery = "LOW", Period = 8 }, "Shed", out StandInDevice device);
+            DeviceStatusWindow status = DeviceStatusWindow.Instance;
+            ListView list = Reflect.Field<ListView>(status, "_list");
+            int lost = Texts(list).Count(t => t.StartsWith("Communication lost"));
+            // as at the program's start: the reader starts before the links look for the device
+            DeviceLinkDatabase.Instance.Stop();
             var chart = new ChartData("Shed", 0, 0, 400, 200, false, LegendPos.Bottom, Color.White);
             var thread = new CurrentReadingThread(id, chart);
             var ports = new PortCollection();
             ports.Add(new PortConfigurationElement(0));
             thread.SetupPorts(ports);
-            DeviceStatusWindow status = DeviceStatusWindow.Instance;
-            ListView list = Reflect.Field<ListView>(status, "_list");
+            DeviceLinkDatabase.Instance.Start();
+            LinkedStandIns.WaitFor(() => thread.Current != null);
 
             LinkedStandIns.WaitFor(() => Texts(list).Any(t => t.StartsWith("High alarm") && t.Contains(", ended ")));
+            Assert.Equal(lost, Texts(list).Count(t => t.StartsWith("Communication lost")));
             Assert.Contains(Texts(list), t => t.StartsWith("Battery low"));
 
             device.Stop();
